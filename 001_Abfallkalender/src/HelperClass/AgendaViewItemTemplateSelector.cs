@@ -1,4 +1,5 @@
 using Abfallkalender.Views;
+using Abfallkalender.Views.UC;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 

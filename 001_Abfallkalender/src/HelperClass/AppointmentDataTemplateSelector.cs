@@ -2,6 +2,7 @@ using Syncfusion.SfSchedule.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Abfallkalender.Views;
+using Abfallkalender.Views.UC;
 
 namespace Abfallkalender.HelperClass
 {

@@ -1,5 +1,4 @@
 using Abfallkalender.Models;
-using Abfallkalender.Themes;
 using Abfallkalender.ViewModels;
 using DevExpress.XamarinForms.Editors;
 using Syncfusion.XForms.Buttons;
@@ -7,10 +6,11 @@ using System;
 using System.Linq;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace Abfallkalender.Views
 {
-    [Xamarin.Forms.Xaml.XamlFilePath("Views\\AddressPage.xaml")]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddressPage : ContentPage
     {
         public AddressPage()
@@ -18,67 +18,38 @@ namespace Abfallkalender.Views
             this.InitializeComponent();
 
             // Initialise allDatas.
-            EditAddressListView.ItemsSource = MainPage.MyAddresses;
+            EditAddressListView.ItemsSource = App.DataService.MyLocations;
+            EditAddressListView.ItemTemplate = new DataTemplate(new g { root = this }.LoadDataTemplate);
 
-            // check ownCalendar
-            if (MainPage.IsLocalCalendarImport)
-            {
-                Sw_OwnCalendar.IsToggled = true;
-            }
-
-            // Edit mode is set before the alert settings check and before binding, so the bound
-            // view model starts in its final state.
-            var viewModel = new EditAddressViewModel();
-            viewModel.Mode = ViewModel.EMode.Edit;
-            viewModel.CheckWhichAlertSettingsConfigurationIsUsed();
+            var viewModel = new AddressViewModel();
             BindingContext = viewModel;
+
+            // Runs after InitializeComponent so the XAML-generated selecteAddressList field
+            // exists; the view model loads the saved addresses into this list once.
+            var ll_Adress = viewModel.MyAddresses;
+
+            selecteAddressList.ItemsSource = ll_Adress;
         }
 
-        protected async void Bt_DeleteAdddress_Clicked(Object sender, EventArgs e)
+        protected override void OnAppearing()
         {
-            SfButton button = (SfButton)sender;
-            Grid grid = (Grid)button.Parent;
+            base.OnAppearing();
+            ((AddressViewModel)BindingContext).OnAppearing(StreetEdit, HouseNumberComboBox, Bt_ok);
+        }
 
-            // The handler depends on the card layout built in LoadDataTemplate: the sender's
-            // parent is the card grid and its first child is the name label, so reordering the
-            // card's children breaks this cast.
-            Label addressLabel = (Label)grid.Children[0];
-
-            // Delete from database.
-            // If nothing selected delete all.
-            if (addressLabel.Text == " ")
-            {
-                SQLite.SQLiteAsyncConnection conn = new SQLite.SQLiteAsyncConnection(Util.SqlDb.DB_PATH);
-                await conn.ExecuteAsync("DELETE from LocalAddressMvvm");
-                // The page is popped before saving, so the save runs after navigation has already
-                // left this page.
-                await Navigation.PopAsync();
-                // Saving the remaining set only happens when AutoDeleteOrphanAddresses is on;
-                // otherwise the deletion is not followed by a save.
-                if (AbfallkalenderSettings.AutoDeleteOrphanAddresses)
-                {
-                    (App.Current as App).OnSave(new System.Threading.CancellationTokenSource().Token);
-                }
-            }
-            else
-            {
-                // The address is looked up by its displayed name, so the name shown on the card
-                // must match the stored name.
-                LocalAddressMvvm toDelete = Service.SqlDb.GetLocalSpecificAddress(addressLabel.Text);
-
-                // CancellationTokenSource to cancel if you need executing while.
-                System.Threading.CancellationTokenSource cancellationTokenSource = new System.Threading.CancellationTokenSource();
-                (App.Current as App).OnRemoveAddress(toDelete);
-
-                if (AbfallkalenderSettings.AutoDeleteOrphanAddresses)
-                {
-                    (App.Current as App).OnSave(cancellationTokenSource.Token);
-                }
-            }
+        /// <summary>
+        /// The view model deletes the address bound to the card of the pressed delete button: from
+        /// the lists, the database and the server.
+        /// </summary>
+        protected void Bt_DeleteAdddress_Clicked(Object sender, EventArgs e)
+        {
+            ((AddressViewModel)BindingContext).DeleteCommand.Execute(sender);
         }
 
         private sealed partial class g
         {
+            internal AddressPage root;
+
             // Builds one address card of the address list.
             internal object LoadDataTemplate()
             {

@@ -1,5 +1,6 @@
 using Plugin.Calendars;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Syncfusion.SfMaps.XForms;
 using System;
 using System.Linq;

@@ -5,14 +5,8 @@ using Syncfusion.XForms.Buttons;
 
 namespace Abfallkalender.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NotificationsPage : ContentPage
     {
-        public NotificationsPage()
-        {
-            InitializeComponent ();
-        }
-
         private object FindResource(string key)
         {
             // Page resources win over application resources. If the key is in neither, the

@@ -2,6 +2,9 @@ using DevExpress.XamarinForms.Core;
 using DevExpress.XamarinForms.Navigation;
 using Syncfusion.SfRangeSlider.XForms;
 using Abfallkalender.ViewModels;
+using Newtonsoft.Json;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using Syncfusion.XForms.Buttons;
 using DevExpress.XamarinForms.Editors;
 using Xamarin.Essentials;
@@ -17,9 +20,20 @@ namespace Abfallkalender.Views
         public NotificationsPage()
         {
             InitializeComponent();
-            // The view model is taken from BindingContext, which the XAML sets in
-            // InitializeComponent, so this cast must come after it; if the XAML sets no
-            // NotificationsViewModel, the cast throws.
+
+            // The list comes from JSON saved under the waste-types preference key; with no saved
+            // value an empty list is used, so the page still binds.
+            List<Models.WasteType> Items = 
+                Preferences.ContainsKey(PreferenceKeys.WASTE_TYPES) ?
+                JsonConvert.DeserializeObject<List<Models.WasteType>>(Preferences.Get(PreferenceKeys.WASTE_TYPES, "")) :
+                new List<Models.WasteType>();
+
+            bindingContext.Items = new ObservableCollection<Models.WasteType>(Items);
+
+            this.BindingContext = bindingContext;
+            WasteTypeList.ItemTemplate = CreateWasteTypeTemplate();
+            // The view model is taken from BindingContext, which is set above to the XAML's
+            // view model, so this cast must come after it.
             _viewModel = (NotificationsViewModel)BindingContext;
         }
 

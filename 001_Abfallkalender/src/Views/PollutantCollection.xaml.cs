@@ -1,5 +1,5 @@
 using Xamarin.Forms;
-using Abfallkalender.Helpers;
+using Abfallkalender.HelperClass;
 using Abfallkalender.Models;
 using Abfallkalender.ViewModels;
 using Newtonsoft.Json;

@@ -6,8 +6,12 @@ namespace Abfallkalender.Views
 {
     public partial class StartPage : ContentPage
     {
-        private sealed partial class al
+        private sealed partial class ItemTemplateLoader
         {
+            // The page and the elements the card's resources and names are looked up in, nearest first.
+            internal object[] parentValues;
+            internal StartPage root;
+
             /// <summary>
             /// Builds the visual tree for one upcoming-collection card; each call returns a new,
             /// independent SwipeView, so it can serve as a DataTemplate factory.

@@ -20,6 +20,17 @@ namespace Abfallkalender.Views
         private CollectionView collectionView;
         private SfBusyIndicator busyindicator;
 
+        public StartPage()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            ((StartViewModel)BindingContext).OnAppearing();
+        }
+
         /// <summary>
         /// Builds the page in code; BindingContext is set before children are added, so their
         /// bindings resolve against StartViewModel, as the page Title binding does.
@@ -28,7 +39,7 @@ namespace Abfallkalender.Views
         {
             var resources = Application.Current.Resources;
 
-            SetBinding(Page.TitleProperty, "Title");
+            this.SetBinding(Page.TitleProperty, "Title");
 
             var addressToolbarItem = new ToolbarItem { Text = "Adresse" };
             addressToolbarItem.SetBinding(MenuItem.CommandProperty, "AddAddressCommand");
@@ -145,6 +156,10 @@ namespace Abfallkalender.Views
             itemTemplateLoader.parentValues = new object[] { itemTemplate, collectionView, contentGrid, rootGrid, this };
             itemTemplateLoader.root = this;
             collectionView.ItemTemplate = itemTemplate;
+            // The card template finds the collection view by this name.
+            Xamarin.Forms.Internals.INameScope nameScope = new Xamarin.Forms.Internals.NameScope();
+            Xamarin.Forms.Internals.NameScope.SetNameScope(this, (Xamarin.Forms.Internals.NameScope)nameScope);
+            nameScope.RegisterName("collectionView", collectionView);
             contentGrid.Children.Add(collectionView);
 
             busyindicator = new SfBusyIndicator

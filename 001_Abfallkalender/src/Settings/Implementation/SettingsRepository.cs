@@ -47,6 +47,14 @@ namespace Abfallkalender.Settings.Implementation
             //CBM for push notification
             _ServerEndPointCBM = "https://cysavik.example/";//Production
             _urlRootCBM = "BmsAbfallkalenderNotificationWebservice";
+
+            // ABFALLKALENDER_SERVER, when set, points both endpoints at that server.
+            string server = System.Environment.GetEnvironmentVariable("ABFALLKALENDER_SERVER");
+            if (!string.IsNullOrEmpty(server))
+            {
+                _ServerEndPoint = server;
+                _ServerEndPointCBM = server;
+            }
         }
 
 

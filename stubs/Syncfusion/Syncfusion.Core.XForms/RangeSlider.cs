@@ -1,0 +1,28 @@
+// Stand-in for Syncfusion.SfRangeSlider.XForms (SfRangeSlider, ValueEventArgs): setting Value raises ValueChanging as a drag would.
+using System;
+using Xamarin.Forms;
+
+namespace Syncfusion.SfRangeSlider.XForms
+{
+    public class ValueEventArgs : EventArgs
+    {
+        public ValueEventArgs(double value) { Value = value; }
+        public double Value { get; }
+    }
+
+    public class SfRangeSlider : View
+    {
+        public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(double), typeof(SfRangeSlider), 0d,
+            BindingMode.TwoWay, propertyChanged: (b, o, n) => ((SfRangeSlider)b).ValueChanging?.Invoke(b, new ValueEventArgs((double)n)));
+
+        public static readonly BindableProperty MinimumProperty = BindableProperty.Create(nameof(Minimum), typeof(double), typeof(SfRangeSlider), 0d);
+        public static readonly BindableProperty MaximumProperty = BindableProperty.Create(nameof(Maximum), typeof(double), typeof(SfRangeSlider), 100d);
+
+        public double Value { get => (double)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
+        public double Minimum { get => (double)GetValue(MinimumProperty); set => SetValue(MinimumProperty, value); }
+        public double Maximum { get => (double)GetValue(MaximumProperty); set => SetValue(MaximumProperty, value); }
+
+        /// <summary>Raised for every new Value.</summary>
+        public event EventHandler<ValueEventArgs> ValueChanging;
+    }
+}
