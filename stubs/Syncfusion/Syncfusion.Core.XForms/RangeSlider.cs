@@ -13,16 +13,20 @@ namespace Syncfusion.SfRangeSlider.XForms
     public class SfRangeSlider : View
     {
         public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(double), typeof(SfRangeSlider), 0d,
-            BindingMode.TwoWay, propertyChanged: (b, o, n) => ((SfRangeSlider)b).ValueChanging?.Invoke(b, new ValueEventArgs((double)n)));
+            BindingMode.TwoWay);
 
         public static readonly BindableProperty MinimumProperty = BindableProperty.Create(nameof(Minimum), typeof(double), typeof(SfRangeSlider), 0d);
         public static readonly BindableProperty MaximumProperty = BindableProperty.Create(nameof(Maximum), typeof(double), typeof(SfRangeSlider), 100d);
 
-        public double Value { get => (double)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
+        /// <summary>Setting it moves the thumb as a drag would: ValueChanging follows. A bound value moves it silently.</summary>
+        public double Value
+        {
+            get => (double)GetValue(ValueProperty);
+            set { SetValue(ValueProperty, value); ValueChanging?.Invoke(this, new ValueEventArgs(value)); }
+        }
         public double Minimum { get => (double)GetValue(MinimumProperty); set => SetValue(MinimumProperty, value); }
         public double Maximum { get => (double)GetValue(MaximumProperty); set => SetValue(MaximumProperty, value); }
 
-        /// <summary>Raised for every new Value.</summary>
         public event EventHandler<ValueEventArgs> ValueChanging;
     }
 }

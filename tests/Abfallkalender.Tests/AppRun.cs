@@ -1,0 +1,86 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+namespace Abfallkalender.Tests
+{
+    /// <summary>
+    /// The server stand-in on a free loopback port, shared by the tests of a collection, and runs of the
+    /// app on the launcher against it: a script of typed commands in, the printed screens out.
+    /// </summary>
+    public sealed class AppRun : IDisposable
+    {
+        static readonly string Root = FindRoot();
+        static readonly string Configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+        readonly Process backend;
+        readonly StringWriter backendLog = new StringWriter();
+
+        public string Server { get; }
+
+        public AppRun()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Server = $"http://127.0.0.1:{port}/";
+            backend = Start("Backend", "--urls http://127.0.0.1:" + port, null);
+            backend.OutputDataReceived += (s, e) => { lock (backendLog) backendLog.WriteLine(e.Data); };
+            backend.BeginOutputReadLine();
+            for (int i = 0; i < 100 && !BackendLog.Contains("Now listening"); i++)
+                Thread.Sleep(100);
+        }
+
+        /// <summary>What the server stand-in logged so far, one line a call.</summary>
+        public string BackendLog { get { lock (backendLog) return backendLog.ToString(); } }
+
+        /// <summary>A fresh phone: its own folder for secure storage, the database and the push token.</summary>
+        public static string NewPhone() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "abfall-" + Guid.NewGuid())).FullName;
+
+        /// <summary>Starts the app on the phone, types the script and returns all that the screen printed.</summary>
+        public string Run(string phone, params string[] script)
+        {
+            var launcher = Start("Launcher", "", phone);
+            launcher.StandardInput.Write(string.Join("\n", script) + "\nquit\n");
+            launcher.StandardInput.Close();
+            string output = launcher.StandardOutput.ReadToEnd();
+            launcher.WaitForExit();
+            return output;
+        }
+
+        Process Start(string project, string arguments, string phone)
+        {
+            string dll = Path.Combine(Root, "stubs", project, "bin", Configuration, "net10.0", project + ".dll");
+            var info = new ProcessStartInfo("dotnet", $"\"{dll}\" {arguments}")
+            {
+                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
+            };
+            info.Environment["ABFALLKALENDER_SERVER"] = Server;
+            info.Environment["LANG"] = "de_DE.UTF-8";
+            if (phone != null) info.Environment["XDG_DATA_HOME"] = phone;
+            var process = Process.Start(info);
+            process.ErrorDataReceived += (s, e) => { };
+            process.BeginErrorReadLine();
+            return process;
+        }
+
+        static string FindRoot()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "Abfallkalender.sln"))) dir = dir.Parent;
+            return dir.FullName;
+        }
+
+        public void Dispose()
+        {
+            if (!backend.HasExited) backend.Kill();
+        }
+    }
+
+    [CollectionDefinition("app")]
+    public class AppCollection : ICollectionFixture<AppRun> { }
+}
