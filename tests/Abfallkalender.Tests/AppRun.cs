@@ -33,6 +33,9 @@ namespace Abfallkalender.Tests
             backend.BeginOutputReadLine();
             for (int i = 0; i < 100 && !BackendLog.Contains("Now listening"); i++)
                 Thread.Sleep(100);
+            // The app's own services in this process go to the same server.
+            Environment.SetEnvironmentVariable("ABFALLKALENDER_SERVER", Server);
+            App.DataService.SettingsRepository = new Settings.Implementation.SettingsRepository();
         }
 
         /// <summary>What the server stand-in logged so far, one line a call.</summary>
