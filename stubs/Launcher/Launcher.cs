@@ -143,6 +143,7 @@ static class Launcher
             }
         var children = ((IElementController)e).LogicalChildren.AsEnumerable();
         if (e is ViewCell cell && cell.View != null && !children.Contains(cell.View)) children = children.Append(cell.View);
+        if (e is SwipeView swipe) children = children.Concat(swipe.LeftItems.Concat(swipe.RightItems).OfType<Element>());
         foreach (var child in children.ToList()) Print(child, depth);
     }
 
@@ -160,6 +161,7 @@ static class Launcher
     {
         Page => null,
         Label label => label.FormattedText?.ToString() ?? label.Text,
+        Button button when string.IsNullOrEmpty(button.Text) && button.ImageSource is FileImageSource image => image.File,
         _ => Get(e, "Text") as string,
     };
 
@@ -229,6 +231,7 @@ static class Launcher
     static bool Click(Element e)
     {
         if (e is IButtonController button) { button.SendClicked(); return true; }
+        if (e is SwipeItemView swipeItem) { swipeItem.OnInvoked(); return true; }
         var clicked = Field(e.GetType(), "Clicked");
         if (clicked == null) return false;
         (clicked.GetValue(e) as EventHandler)?.Invoke(e, EventArgs.Empty);

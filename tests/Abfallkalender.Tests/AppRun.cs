@@ -33,7 +33,8 @@ namespace Abfallkalender.Tests
             backend.BeginOutputReadLine();
             for (int i = 0; i < 100 && !BackendLog.Contains("Now listening"); i++)
                 Thread.Sleep(100);
-            // The app's own services in this process go to the same server.
+            // The app's own services in this process keep their data on a fresh phone and go to the same server.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", NewPhone());
             Environment.SetEnvironmentVariable("ABFALLKALENDER_SERVER", Server);
             App.DataService.SettingsRepository = new Settings.Implementation.SettingsRepository();
         }
@@ -53,6 +54,14 @@ namespace Abfallkalender.Tests
             string output = launcher.StandardOutput.ReadToEnd();
             launcher.WaitForExit();
             return output;
+        }
+
+        /// <summary>The screen printed after the last typed command that starts with the given text.</summary>
+        public static string After(string output, string command)
+        {
+            int start = output.LastIndexOf("> " + command);
+            int end = output.IndexOf("\n> ", start + 2);
+            return end < 0 ? output.Substring(start) : output.Substring(start, end - start);
         }
 
         Process Start(string project, string arguments, string phone)

@@ -1,3 +1,8 @@
+using System;
+using System.Linq;
+using Android.OS;
+using Syncfusion.XForms.Themes;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Abfallkalender.Tests
@@ -20,6 +25,25 @@ namespace Abfallkalender.Tests
                 "Sperrmüll", "Abfall ABC", "Infos zur Entsorgung", "Kundenservice", "Wertstoffhof", "Über uns", "Impressum" })
                 Assert.Contains(" " + title + "\n", screen);
             Assert.DoesNotContain("unhandled exception", screen);
+        }
+
+        [Fact]
+        public void SleepAndResumeMarkThePagesForReloadAndTheThemeFollowsThePhone()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", AppRun.NewPhone());
+            var activity = new Droid.MainActivity();
+            Looper.Run(() => { activity.PerformCreate(null); activity.PerformStart(); activity.PerformResume(); });
+            var themes = Application.Current.Resources.MergedDictionaries;
+            Assert.NotEmpty(themes.OfType<LightTheme>());
+            Assert.Empty(themes.OfType<DarkTheme>());
+
+            foreach (Action step in new Action[] { activity.PerformPause, activity.PerformResume })
+            {
+                var data = App.DataService;
+                data.NeedReloadStartPage = data.NeedReloadAppointmentsPage = data.NeedReloadCalenderPage = data.NeedReloadNotificationPage = data.NeedReloadAddressPage = false;
+                Looper.Run(step);
+                Assert.True(data.NeedReloadStartPage && data.NeedReloadAppointmentsPage && data.NeedReloadCalenderPage && data.NeedReloadNotificationPage && data.NeedReloadAddressPage);
+            }
         }
     }
 }

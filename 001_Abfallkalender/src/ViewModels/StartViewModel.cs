@@ -188,7 +188,7 @@ namespace Abfallkalender.ViewModels
         /// </summary>
         private void SetLastSelecteAdresseAgain()
         {
-            if (App.DataService.LastOptionStart != -1 && ComboboxLoadedFirsTime)
+            if (App.DataService.LastOptionStart > 0 && ComboboxLoadedFirsTime)
             {
                 LocalAddressMvvm match = null;
                 foreach (LocalAddressMvvm item in MyAddresses)
