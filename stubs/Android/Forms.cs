@@ -48,7 +48,7 @@ namespace Xamarin.Forms
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(Size.Zero);
             public void QuitApplication() => throw new NotSupportedException("an Android app does not quit itself");
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException("no images are drawn");
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage");
+            public IIsolatedStorageFile GetUserStoreForApplication() => new ImageCache();
 
             public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
             {
@@ -56,6 +56,17 @@ namespace Xamarin.Forms
                 NamedSize.Body => 16, NamedSize.Caption => 12, NamedSize.Header => 14, NamedSize.Title => 24,
                 NamedSize.Subtitle => 16, _ => 14,
             };
+        }
+
+        /// <summary>UriImageSource's image cache (made when a view gets an image URL): no image is fetched, so it stays empty.</summary>
+        sealed class ImageCache : IIsolatedStorageFile
+        {
+            public Task CreateDirectoryAsync(string path) => Task.CompletedTask;
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(true);
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(false);
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => throw new NotSupportedException("no images are cached");
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => throw new NotSupportedException("no images are cached");
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => throw new NotSupportedException("no images are cached");
         }
 
         /// <summary>Animation frames, one every 16 ms on the UI thread while an animation runs.</summary>
