@@ -131,7 +131,7 @@ static class Launcher
         if (description != null)
         {
             Console.WriteLine(new string(' ', 2 * depth) + description);
-            if (text != null) Shown.Add((e, text));
+            Shown.Add((e, text ?? ""));
             depth++;
         }
         if (Get(e, "ItemsSource") is IEnumerable items && Get(e, "ItemTemplate") is DataTemplate template)
@@ -174,6 +174,7 @@ static class Launcher
                 parts.Add(Get(e, name) as bool? == true ? "on" : "off");
         if (e is DatePicker date) parts.Add(date.Date.ToString("dd.MM.yyyy"));
         if (e is WebView web) parts.Add("url " + (web.Source as UrlWebViewSource)?.Url);
+        if (e is Syncfusion.SfMaps.XForms.SfMaps map) parts.AddRange(map.Layers.Select(l => $"centre {l.GeoCoordinates.X}; {l.GeoCoordinates.Y}"));
         if (!(e is ListView) && (Get(e, "SelectedItem") ?? Get(e, "ChosenSuggestion")) is object selected)
             parts.Add("selected " + Quote(ItemText(e, selected)));
         // the choices a combo or picker offers; an autocomplete offers the suggestions for its text

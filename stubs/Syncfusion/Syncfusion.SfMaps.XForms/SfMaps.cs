@@ -61,14 +61,18 @@ namespace Syncfusion.SfMaps.XForms
         public ObservableCollection<MapMarker> Markers { get; } = new ObservableCollection<MapMarker>();
 
         /// <summary>
-        /// What the layer shows for one marker (BindingContext = the marker): the MarkerTemplate's
-        /// view, else a label with Label; then, when ShowTooltip is on, its tooltip (TooltipTemplate,
-        /// else the ValuePath value). The whole is hidden while the marker's own view is hidden.
+        /// What the layer shows for one marker (BindingContext = the marker): where it sits ("marker at
+        /// Latitude; Longitude"), the MarkerTemplate's view, else a label with Label; then, when ShowTooltip
+        /// is on, its tooltip (TooltipTemplate, else the ValuePath value). The whole is hidden while the
+        /// marker's own view is hidden.
         /// </summary>
         internal View CreateMarkerView()
         {
             var marker = MarkerTemplate?.CreateContent() as View ?? Text(nameof(MapMarker.Label));
-            var box = new StackLayout { Children = { marker } };
+            var at = new Label();
+            at.SetBinding(Label.TextProperty, new MultiBinding { StringFormat = "marker at {0}; {1}",
+                Bindings = { new Binding(nameof(MapMarker.Latitude)), new Binding(nameof(MapMarker.Longitude)) } });
+            var box = new StackLayout { Children = { at, marker } };
             var tip = MarkerSettings?.TooltipSettings;
             if (tip != null && tip.ShowTooltip)
                 box.Children.Add(tip.TooltipTemplate?.CreateContent() as View ?? Text(tip.ValuePath ?? nameof(MapMarker.Label)));
