@@ -66,6 +66,7 @@ namespace Abfallkalender.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            findMe();
         }
         /// <summary>
         /// Uses the last cached fix, which may be stale or null. When it is null the map falls back
@@ -226,7 +227,7 @@ namespace Abfallkalender.Views
                     {
                         layer.Markers.Add(marker); //this is the first put of the records
                     }
-                    layer.Markers.Add(marker);
+                    else layer.Markers.Add(marker);
                     PointObjectsAdded++;
                     CounterRecordsLoaded++;
                 }
