@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -21,14 +22,17 @@ namespace Abfallkalender.Tests
 
         public string Server { get; }
 
-        public AppRun()
+        public AppRun() : this(null) { }
+
+        /// <summary>A server stand-in answering from another data file (its --data).</summary>
+        internal AppRun(string data)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             Server = $"http://127.0.0.1:{port}/";
-            backend = Start("Backend", "--urls http://127.0.0.1:" + port, null);
+            backend = Start("Backend", "--urls http://127.0.0.1:" + port + (data != null ? $" --data \"{data}\"" : ""), null);
             backend.OutputDataReceived += (s, e) => { lock (backendLog) backendLog.WriteLine(e.Data); };
             backend.BeginOutputReadLine();
             for (int i = 0; i < 100 && !BackendLog.Contains("Now listening"); i++)
@@ -42,9 +46,12 @@ namespace Abfallkalender.Tests
         public static string NewPhone() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "abfall-" + Guid.NewGuid())).FullName;
 
         /// <summary>Starts the app on the phone, types the script and returns all that the screen printed.</summary>
-        public string Run(string phone, params string[] script)
+        public string Run(string phone, params string[] script) => Run(phone, null, script);
+
+        /// <summary>The same, with further environment variables for the app (for example ABFALLKALENDER_LOCATION).</summary>
+        public string Run(string phone, IDictionary<string, string> environment, params string[] script)
         {
-            var launcher = Start("Launcher", "", phone);
+            var launcher = Start("Launcher", "", phone, environment);
             launcher.StandardInput.Write(string.Join("\n", script) + "\nquit\n");
             launcher.StandardInput.Close();
             string output = launcher.StandardOutput.ReadToEnd();
@@ -52,7 +59,7 @@ namespace Abfallkalender.Tests
             return output;
         }
 
-        Process Start(string project, string arguments, string phone)
+        Process Start(string project, string arguments, string phone, IDictionary<string, string> environment = null)
         {
             string dll = Path.Combine(Root, "stubs", project, "bin", Configuration, "net10.0", project + ".dll");
             var info = new ProcessStartInfo("dotnet", $"\"{dll}\" {arguments}")
@@ -62,6 +69,7 @@ namespace Abfallkalender.Tests
             info.Environment["ABFALLKALENDER_SERVER"] = Server;
             info.Environment["LANG"] = "de_DE.UTF-8";
             if (phone != null) info.Environment["XDG_DATA_HOME"] = phone;
+            foreach (var variable in environment ?? new Dictionary<string, string>()) info.Environment[variable.Key] = variable.Value;
             var process = Process.Start(info);
             process.ErrorDataReceived += (s, e) => { };
             process.BeginErrorReadLine();
