@@ -56,7 +56,7 @@ namespace Abfallkalender.Tests
 
             new AboutViewModel().TestSendNotificationCommand.Execute(null);
 
-            for (int i = 0; i < 100 && !app.BackendLog.Contains("SendOneTEST"); i++) Thread.Sleep(100);
+            for (int i = 0; i < 100 && !app.BackendLog.Contains("DeviceToken=about-test-token"); i++) Thread.Sleep(100);
             Assert.Contains("/Main/SendOneTESTNotificationsMultiAddresses ?DeviceToken=about-test-token&Message=Test&AppId=OF", app.BackendLog);
         }
 
