@@ -78,9 +78,10 @@ namespace Syncfusion.SfSchedule.XForms
 
     /// <summary>
     /// The schedule. ItemsSource: the DataSource items of the month of MoveToDate, by start time;
-    /// ItemTemplate shows an item's day and its agenda item. Setting SelectedDate, in month view with
-    /// ShowAppointmentsInline, raises OnMonthInlineLoadedEvent with that day's items and then shows, as
-    /// Content, InlineView if the handler set one, else the day's items built by AgendaItemTemplate.
+    /// ItemTemplate shows an item's day with its mapped subject, and its agenda item. Setting SelectedDate,
+    /// in month view with ShowAppointmentsInline, raises OnMonthInlineLoadedEvent with that day's items and
+    /// then shows, as Content, InlineView if the handler set one, else the day's items built by
+    /// AgendaItemTemplate.
     /// </summary>
     public class SfSchedule : ContentView
     {
@@ -126,7 +127,8 @@ namespace Syncfusion.SfSchedule.XForms
         public DataTemplate ItemTemplate => new DataTemplate(() =>
         {
             var day = new Label();
-            day.BindingContextChanged += (s, e) => day.Text = Start(day.BindingContext) is DateTime d ? d.ToString("ddd dd.MM.yyyy", Culture()) : null;
+            day.BindingContextChanged += (s, e) => day.Text = Start(day.BindingContext) is DateTime d
+                ? d.ToString("ddd dd.MM.yyyy", Culture()) + ": " + Value(day.BindingContext, AppointmentMapping?.SubjectMapping ?? nameof(ScheduleAppointment.Subject)) : null;
             return new StackLayout { Orientation = StackOrientation.Horizontal, Children = { day, AgendaItem() } };
         });
 
@@ -167,11 +169,13 @@ namespace Syncfusion.SfSchedule.XForms
 
         static DateTime? Read(object item, string property)
         {
-            var value = property == null ? null : item?.GetType().GetProperty(property)?.GetValue(item);
+            var value = Value(item, property);
             if (value is DateTime d) return d;
             if (value is DateTimeOffset o) return o.DateTime;
             return value is string s && DateTime.TryParse(s, out d) ? d : (DateTime?)null;
         }
+
+        static object Value(object item, string property) => property == null ? null : item?.GetType().GetProperty(property)?.GetValue(item);
 
         CultureInfo Culture()
         {
