@@ -75,13 +75,12 @@ static class Launcher
                 else Await(shell.GoToAsync(IsShellRoute(shell, arg) ? "//" + arg : arg));
                 break;
             case "tap": Tap(arg); break;
-            case "type": WithNamed(arg, (e, text) => SetProperty(e, "Text", text)); break;
+            case "type": WithNamed(arg, TypeInto); break;
             case "pick": WithNamed(arg, Pick); break;
-            case "toggle":
-                var element = Named(arg);
-                var toggle = new[] { "IsToggled", "IsOn", "IsChecked" }.Select(n => Property(element, n))
-                    .FirstOrDefault(p => p != null && p.CanWrite);
-                if (toggle == null) throw new InvalidOperationException(arg + " has nothing to toggle");
+            case "toggle": // the switch named NAME, or the one in the list item that shows NAME
+                var element = ItemViews.Keys.FirstOrDefault(v => Within(v).Any(c => TextOf(c) == arg)) is Element row
+                    ? Within(row).First(c => Toggle(c) != null) : Named(arg);
+                var toggle = Toggle(element) ?? throw new InvalidOperationException(arg + " has nothing to toggle");
                 toggle.SetValue(element, !(toggle.GetValue(element) as bool? ?? false));
                 break;
             case "answer": FormsAppCompatActivity.DialogAnswers.Enqueue(arg); break;
@@ -173,6 +172,7 @@ static class Launcher
             if (Property(e, name)?.PropertyType is Type t && (t == typeof(bool) || t == typeof(bool?)))
                 parts.Add(Get(e, name) as bool? == true ? "on" : "off");
         if (e is DatePicker date) parts.Add(date.Date.ToString("dd.MM.yyyy"));
+        if (Get(e, "Value") is double value) parts.Add("value " + value);
         if (e is WebView web) parts.Add("url " + (web.Source as UrlWebViewSource)?.Url);
         if (!(e is ListView) && (Get(e, "SelectedItem") ?? Get(e, "ChosenSuggestion")) is object selected)
             parts.Add("selected " + Quote(ItemText(e, selected)));
@@ -264,6 +264,14 @@ static class Launcher
         else SetProperty(list, "SelectedIndex", items.IndexOf(item));
     }
 
+    /// <summary>Text into a field; a control without Text takes the number as its Value (a slider's drag) or the day as its SelectedDate (a tap on a day cell).</summary>
+    static void TypeInto(Element e, string text)
+    {
+        if (Property(e, "Text") != null) SetProperty(e, "Text", text);
+        else if (Property(e, "Value")?.PropertyType == typeof(double)) SetProperty(e, "Value", double.Parse(text, System.Globalization.CultureInfo.InvariantCulture));
+        else SetProperty(e, "SelectedDate", (DateTime?)DateTime.Parse(text, System.Globalization.CultureInfo.InvariantCulture));
+    }
+
     static void WithNamed(string arg, Action<Element, string> action)
     {
         var parts = arg.Split(' ', 2);
@@ -277,7 +285,7 @@ static class Launcher
         var found = page.FindByName<Element>(name);
         for (var type = page.GetType(); found == null && type.Assembly != typeof(Page).Assembly; type = type.BaseType)
             found = type.GetField(name, Members | BindingFlags.DeclaredOnly)?.GetValue(page) as Element;
-        return found ?? Shown.Select(s => s.Element).Concat(ItemViews.Keys).FirstOrDefault(e => e.StyleId == name || e.AutomationId == name)
+        return found ?? Shown.Select(s => s.Element).Concat(ItemViews.Keys.SelectMany(Within)).FirstOrDefault(e => e.StyleId == name || e.AutomationId == name)
             ?? throw new InvalidOperationException($"no element named {name}");
     }
 
@@ -290,6 +298,11 @@ static class Launcher
                 if (ReferenceEquals(field.GetValue(page), e)) return field.Name;
         return null;
     }
+
+    static IEnumerable<Element> Within(Element e) => ((IElementController)e).LogicalChildren.SelectMany(Within).Prepend(e);
+
+    static PropertyInfo Toggle(Element e) =>
+        new[] { "IsToggled", "IsOn", "IsChecked" }.Select(n => Property(e, n)).FirstOrDefault(p => p != null && p.CanWrite);
 
     static bool IsWithin(Element e, Element root)
     {
