@@ -19,6 +19,7 @@ static class Launcher
     static Abfallkalender.Droid.MainActivity _activity;
     static readonly List<(Element Element, string Text)> Shown = new();             // the last screen, in order
     static readonly Dictionary<Element, (Element List, object Item)> ItemViews = new(); // item views built from templates
+    static readonly Dictionary<(Element List, object Item), Element> Realized = new();   // kept as a list keeps its rows
 
     static void Main()
     {
@@ -136,7 +137,7 @@ static class Launcher
         if (Get(e, "ItemsSource") is IEnumerable items && Get(e, "ItemTemplate") is DataTemplate template)
             foreach (var item in items)
             {
-                var view = BuildItem(e, template, item);
+                if (!Realized.TryGetValue((e, item), out var view)) Realized[(e, item)] = view = BuildItem(e, template, item);
                 ItemViews[view] = (e, item);
                 Print(view, depth);
             }
@@ -145,7 +146,7 @@ static class Launcher
         foreach (var child in children.ToList()) Print(child, depth);
     }
 
-    /// <summary>Builds an item's view through the list's own template (a selector picks it), bound to the item.</summary>
+    /// <summary>Builds an item's view through the list's own template (a selector picks it), bound to the item, once per list and item.</summary>
     static Element BuildItem(Element list, DataTemplate template, object item)
     {
         if (template is DataTemplateSelector selector) template = selector.SelectTemplate(item, list);
