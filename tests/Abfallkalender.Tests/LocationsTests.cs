@@ -12,8 +12,6 @@ namespace Abfallkalender.Tests
         readonly AppRun app;
         public LocationsTests(AppRun app) { this.app = app; }
 
-        /// <summary>What the screen printed after a command, up to the next one.</summary>
-        static string After(string screen, string command) => screen.Split("> " + command + "\n", 2)[1].Split("\n> ")[0];
         /// <summary>The map part of the Standorte page (the filter list follows it).</summary>
         static string Map(string page) => page.Split("ListView[listView]")[0];
         static int Markers(string page) => Regex.Matches(Map(page), "marker at ").Count;
@@ -24,14 +22,14 @@ namespace Abfallkalender.Tests
             string screen = app.Run(AppRun.NewPhone(), new Dictionary<string, string> { ["ABFALLKALENDER_LOCATION"] = "50.1,8.7" },
                 "go Standorte", "tap Filter", "toggle Ch_Type", "tap Navigation");
 
-            string map = After(screen, "go Standorte"), filtered = After(screen, "toggle Ch_Type");
+            string map = AppRun.After(screen, "go Standorte"), filtered = AppRun.After(screen, "toggle Ch_Type");
             Assert.Contains("SfMaps[Maps] centre 50,1; 8,7", map);
             Assert.Equal(6, Markers(map));
             Assert.Contains("marker at 50,1012; 8,7851\"\n    Label \"Glascontainer\"", map);
             Assert.Contains("CheckBox[Ch_Type] off", filtered);
             Assert.Equal(3, Markers(filtered));
             Assert.DoesNotContain("Glascontainer", Map(filtered));
-            Assert.Contains("open: geo:50.0988,8.7869?q=50.0988,8.7869(Gesetzte%20Markierung)", After(screen, "tap Navigation"));
+            Assert.Contains("open: geo:50.0988,8.7869?q=50.0988,8.7869(Gesetzte%20Markierung)", AppRun.After(screen, "tap Navigation"));
             Assert.Contains("Webservice/GetAllPointObjectTypes  -> 3 items", app.BackendLog);
             Assert.Contains("Webservice/GetAllPointObjects  -> 6 items", app.BackendLog);
         }
@@ -50,12 +48,12 @@ namespace Abfallkalender.Tests
             string screen = big.Run(AppRun.NewPhone(), new Dictionary<string, string> { ["ABFALLKALENDER_LOCATION"] = "" },
                 "go Standorte", "tap Filter", "toggle Ch_Type");
 
-            string map = After(screen, "go Standorte");
+            string map = AppRun.After(screen, "go Standorte");
             Assert.Contains("SfMaps[Maps] centre 50,09927; 8,7892", map);
             Assert.Equal(724, Markers(map));
             Assert.Contains("marker at 50,0724; 8,7", map);
             Assert.DoesNotContain("marker at 50,0725; 8,7", map);
-            Assert.Equal(362, Markers(After(screen, "toggle Ch_Type")));
+            Assert.Equal(362, Markers(AppRun.After(screen, "toggle Ch_Type")));
         }
     }
 }

@@ -157,9 +157,9 @@ namespace Abfallkalender.Views
             itemTemplateLoader.root = this;
             collectionView.ItemTemplate = itemTemplate;
             // The card template finds the collection view by this name.
-            Xamarin.Forms.Internals.INameScope nameScope = new Xamarin.Forms.Internals.NameScope();
-            Xamarin.Forms.Internals.NameScope.SetNameScope(this, (Xamarin.Forms.Internals.NameScope)nameScope);
-            nameScope.RegisterName("collectionView", collectionView);
+            var nameScope = new Xamarin.Forms.Internals.NameScope();
+            Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
+            ((Xamarin.Forms.Internals.INameScope)nameScope).RegisterName("collectionView", collectionView);
             contentGrid.Children.Add(collectionView);
 
             busyindicator = new SfBusyIndicator
