@@ -1,4 +1,10 @@
+using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Abfallkalender.Models;
+using Abfallkalender.Services;
+using Abfallkalender.ViewModels;
 using Xunit;
 using static Abfallkalender.Tests.AppointmentsTests;
 
@@ -32,6 +38,49 @@ namespace Abfallkalender.Tests
             Assert.Contains("SfRangeSlider[rangeslider] value 1", After(screen, "toggle Sack/ Tonne gelb"));
             Assert.Contains("Main/DeleteTokenByUniqueUserId", app.BackendLog);
             Assert.DoesNotContain("unhandled exception", screen);
+        }
+
+        [Fact]
+        public void AfterASecondAddressThePagesPickOneAndErinnerungenRegistersTheShownAddress()
+        {
+            string phone = AppRun.NewPhone();
+            string screen = app.Run(phone, Address("bahn", "Bahnhofstraße", "4")
+                .Concat(new[] { "go Termine", "go Erinnerungen", "toggle AcceptSwitch" }).Concat(Address("main", "Am Mainufer", "3", true))
+                .Concat(new[] { "go Erinnerungen", "go Termine", "go Erinnerungen", "pick MyAddressComboBox Am Mainufer, 3",
+                    "go Start", "pick MyAddressComboBox Bahnhofstraße, 4", "go Erinnerungen", "toggle Papier" }).ToArray());
+
+            // the pages visited with one address pick theirs once there are two
+            Assert.Contains("selected \"Bahnhofstraße, 4\"", After(screen, "go Termine"));
+            Assert.Contains("selected \"Bahnhofstraße, 4\"", After(screen.Substring(0, screen.IndexOf("> go Termine\n", screen.IndexOf("Adresse wurde erfasst"))), "go Erinnerungen"));
+            // the page shows Am Mainufer while Start chose Bahnhofstraße: Am Mainufer is registered
+            Assert.Contains("selected \"Am Mainufer, 3\"", After(screen, "toggle Papier"));
+            string token = File.ReadAllText(Path.Combine(phone, "Abfallkalender", "push-token")).Trim();
+            Assert.Contains("{\"StreetName\":\"Am Mainufer\",\"HouseNumber\":\"3\",\"Os\":\"Android\",\"DeviceToken\":\"" + token + "\",\"Days\":1,", app.BackendLog);
+            Assert.DoesNotContain("{\"StreetName\":\"Bahnhofstraße\",\"HouseNumber\":\"4\",\"Os\":\"Android\",\"DeviceToken\":\"" + token, app.BackendLog);
+        }
+
+        [Fact]
+        public async Task ACancelTheServerRefusesWritesTheSavedChoiceBack()
+        {
+            Xamarin.Forms.Forms.Init(null, null);
+            var data = App.DataService;
+            (data.Street, data.HouseNumber, data.HouseNumberExtra, data.HouseNumberEnd, data.HouseNumberExtraEnd) = ("Am Mainufer", "5", "", "", "");
+            (data.IsMultiAddress, data.AcceptedShareData, data.MyToken) = (true, "x", "refused-cancel-token");
+            AddressService database = await AddressService.Instance;
+            await database.SaveAddress(new LocalAddress { Street = "Am Mainufer", HouseNumber = "5", HouseNumberExtra = "", HouseNumberEnd = "", HouseNumberExtraEnd = "",
+                Guid = "saved-guid", WasteTypeSelected = "Papier;", WasteHour = "7", WasteDays = "3" });
+            var reminders = new NotificationsViewModel { IsMultiAddress = true };
+            reminders.LoadWasteType();
+            for (int i = 0; i < 100 && !reminders.Items.Any(t => t.IsSelected); i++) Thread.Sleep(100);
+
+            // the server holds no reminder for this token, so it refuses the delete
+            reminders.Items.Single(t => t.IsSelected).IsSelected = false;
+            reminders.trySave();
+            for (int i = 0; i < 100 && !app.BackendLog.Contains("\"DeviceToken\":\"refused-cancel-token\""); i++) Thread.Sleep(100);
+            Thread.Sleep(1000);
+
+            var row = await database.GetOneAdressAsync(new LocalAddressMvvm { Street = "Am Mainufer", HouseNumber = "5" });
+            Assert.Equal(("Papier;", "7", "3", "saved-guid"), (row.WasteTypeSelected, row.WasteHour, row.WasteDays, row.Guid));
         }
 
         [Fact]

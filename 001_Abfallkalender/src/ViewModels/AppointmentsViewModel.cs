@@ -303,7 +303,8 @@ namespace Abfallkalender.ViewModels
 
         /// <summary>
         /// Rebuilds the address list only when the page's reload flag is set, then clears the flag;
-        /// the initial combobox selection is made only once per view model.
+        /// the initial combobox selection is made once per view model, at the first load with
+        /// several addresses.
         /// </summary>
         void LoadComboboxListAddressenAndDATA()
         {
@@ -317,7 +318,7 @@ namespace Abfallkalender.ViewModels
                 App.DataService.NeedReloadCalenderPage = false;
 
                 ComboboxLoadedFirsTime = false;
-                if (!IsComboboxAdressesAlreadyLoaded)
+                if (!IsComboboxAdressesAlreadyLoaded && App.DataService.IsMultiAddress)
                 {
                     IsComboboxAdressesAlreadyLoaded = true;
                     // -1 selects the entry whose Name equals AllStringName; any other value
@@ -357,7 +358,7 @@ namespace Abfallkalender.ViewModels
                 App.DataService.NeedReloadAppointmentsPage = false;
 
                 ComboboxLoadedFirsTime = false;
-                if (!IsComboboxAdressesAlreadyLoaded)
+                if (!IsComboboxAdressesAlreadyLoaded && App.DataService.IsMultiAddress)
                 {
                     IsComboboxAdressesAlreadyLoaded = true;
                     if (App.DataService.LastOptionAppointments == -1)

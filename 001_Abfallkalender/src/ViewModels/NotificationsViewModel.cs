@@ -9,6 +9,7 @@ using Abfallkalender.Models;
 using Abfallkalender.Services;
 using Abfallkalender.Views;
 using DevExpress.XamarinForms.Editors;
+using Newtonsoft.Json;
 using Plugin.FirebasePushNotification;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -239,8 +240,8 @@ namespace Abfallkalender.ViewModels
                 ComboboxLoadedFirsTime = false;
                 if (App.DataService.IsMultiAddress == true)
                 {
-                    // The matching combobox entry is selected only on the first load, so later
-                    // reloads keep the user's current selection.
+                    // The matching combobox entry is selected only on the first load with several
+                    // addresses, so later reloads keep the user's current selection.
                     if (IsComboboxAdressesAlreadyLoaded == false)
                     {
                         IsComboboxAdressesAlreadyLoaded = true;
@@ -265,7 +266,6 @@ namespace Abfallkalender.ViewModels
                     IsMultiAddress = false;
                 }
                 App.DataService.NeedReloadNotificationPage = false;
-                IsComboboxAdressesAlreadyLoaded = true;
 
             }
             if (App.DataService.IsMultiAddress == true)
@@ -311,14 +311,29 @@ namespace Abfallkalender.ViewModels
 
         public bool ValidateSave()
         {
+            LocalAddressMvvm address = ShownAddress;
             return (
-                !string.IsNullOrEmpty(App.DataService.Street)
-                && !string.IsNullOrEmpty(App.DataService.HouseNumber)
+                address != null
+                && !string.IsNullOrEmpty(address.Street)
+                && !string.IsNullOrEmpty(address.HouseNumber)
                 && !string.IsNullOrEmpty(SelectedHourItem)
                 && Items.Where(i => i.IsSelected).Any()
                 );
         }
         public bool IsSelectingOneControl_DisableSaveCancelEffect;
+
+        /// <summary>
+        /// The address that is validated and registered: with several addresses the one shown in
+        /// the combobox, otherwise the global address.
+        /// </summary>
+        LocalAddressMvvm ShownAddress => IsMultiAddress ? SelectedAddressItem : new LocalAddressMvvm
+        {
+            Street = App.DataService.Street,
+            HouseNumber = App.DataService.HouseNumber,
+            HouseNumberExtra = App.DataService.HouseNumberExtra,
+            HouseNumberEnd = App.DataService.HouseNumberEnd,
+            HouseNumberExtraEnd = App.DataService.HouseNumberExtraEnd
+        };
 
         private bool isOneAddress;
         public bool IsOneAddress
@@ -789,14 +804,15 @@ namespace Abfallkalender.ViewModels
             //Set Settings
 
             model.AppId = App.DataService.SettingsRepository.AppId;
-            model.StreetName = App.DataService.Street;
-            if (App.DataService.HouseNumberEnd.Length > 0)
+            LocalAddressMvvm address = ShownAddress;
+            model.StreetName = address.Street;
+            if (address.HouseNumberEnd.Length > 0)
             {
-                model.HouseNumber = App.DataService.HouseNumber.Trim() + App.DataService.HouseNumberExtra.Trim() + "-" + App.DataService.HouseNumberEnd.Trim() + App.DataService.HouseNumberExtraEnd.Trim();
+                model.HouseNumber = address.HouseNumber.Trim() + address.HouseNumberExtra.Trim() + "-" + address.HouseNumberEnd.Trim() + address.HouseNumberExtraEnd.Trim();
             }
             else
             {
-                model.HouseNumber = App.DataService.HouseNumber.Trim() + App.DataService.HouseNumberExtra.Trim();
+                model.HouseNumber = address.HouseNumber.Trim() + address.HouseNumberExtra.Trim();
             }
             model.DeviceToken = App.DataService.MyToken;
 
@@ -943,9 +959,7 @@ namespace Abfallkalender.ViewModels
                 model.AppId = App.DataService.SettingsRepository.AppId;
                 //write to  model.StreetName fruom selecteAddressItems
                 model.StreetName = SelectedAddressItem.Street;
-                // The range check reads the global HouseNumberEnd, while the parts come from
-                // SelectedAddressItem.
-                if (App.DataService.HouseNumberEnd.Length > 0)
+                if (SelectedAddressItem.HouseNumberEnd.Length > 0)
                 {
                     model.HouseNumber = SelectedAddressItem.HouseNumber.Trim() + SelectedAddressItem.HouseNumberExtra.Trim() + "-" + SelectedAddressItem.HouseNumberEnd.Trim() + SelectedAddressItem.HouseNumberExtraEnd.Trim();
                 }
@@ -982,8 +996,8 @@ namespace Abfallkalender.ViewModels
             }
         }
         /// <summary>
-        /// Loads the SQLite row on first use and keeps it in LastSavedSQLAdress for
-        /// ReplaceBacklastSQLAddress. An existing GUID is never overwritten. Only an empty one is
+        /// Loads the SQLite row on first use and keeps a copy of it, as it was before this change,
+        /// in LastSavedSQLAdress for ReplaceBacklastSQLAddress. An existing GUID is never overwritten. Only an empty one is
         /// filled.
         /// </summary>
         async void SaveWasteTypeSQL(string MyWasteTypeForSave, int NotificationTime, int NotificationDaysBefore, string XGUID)
@@ -1000,7 +1014,8 @@ namespace Abfallkalender.ViewModels
                 SelectedAddressItem.MySQLAdressLoaded = Data;
 
             }
-            LastSavedSQLAdress = SelectedAddressItem.MySQLAdressLoaded;
+            // A copy, so that the row as it was before this change can be written back.
+            LastSavedSQLAdress = JsonConvert.DeserializeObject<LocalAddress>(JsonConvert.SerializeObject(SelectedAddressItem.MySQLAdressLoaded));
 
             try
             {
@@ -1043,8 +1058,6 @@ namespace Abfallkalender.ViewModels
             {
                 return;
             }
-            // LastSavedSQLAdress is set to the current row before it is written.
-            LastSavedSQLAdress = SelectedAddressItem.MySQLAdressLoaded;
             try
             {
                 //save in SQL
