@@ -17,10 +17,14 @@ namespace DevExpress.XamarinForms.Editors
             BindableProperty.Create(nameof(LabelText), typeof(string), typeof(EditBase), null);
         public static readonly BindableProperty PlaceholderTextProperty =
             BindableProperty.Create(nameof(PlaceholderText), typeof(string), typeof(EditBase), null);
+        public static readonly BindableProperty ClearIconCommandProperty =
+            BindableProperty.Create(nameof(ClearIconCommand), typeof(ICommand), typeof(EditBase), null);
 
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         public string LabelText { get => (string)GetValue(LabelTextProperty); set => SetValue(LabelTextProperty, value); }
         public string PlaceholderText { get => (string)GetValue(PlaceholderTextProperty); set => SetValue(PlaceholderTextProperty, value); }
+        /// <summary>Runs when the user taps the clear icon, after the text is emptied.</summary>
+        public ICommand ClearIconCommand { get => (ICommand)GetValue(ClearIconCommandProperty); set => SetValue(ClearIconCommandProperty, value); }
     }
 
     /// <summary>An editor that offers the items of ItemsSource, each shown by its DisplayMember.</summary>

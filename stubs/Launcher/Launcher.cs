@@ -12,7 +12,7 @@ using Xamarin.Forms.Platform.Android;
 
 static class Launcher
 {
-    const string Help = "commands: show, menu, go ROUTE|TITLE, tap TEXT, type NAME TEXT, pick NAME ITEM, toggle NAME, "
+    const string Help = "commands: show, menu, go ROUTE|TITLE, tap TEXT, type NAME TEXT, pick NAME ITEM, toggle NAME, clear NAME, "
         + "answer BUTTON (for the next dialog), back, sleep, resume, push MESSAGE, quit";
     const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 
@@ -83,6 +83,11 @@ static class Launcher
                     ? Within(row).First(c => Toggle(c) != null) : Named(arg);
                 var toggle = Toggle(element) ?? throw new InvalidOperationException(arg + " has nothing to toggle");
                 toggle.SetValue(element, !(toggle.GetValue(element) as bool? ?? false));
+                break;
+            case "clear": // the clear icon of the field named NAME: its text is emptied, then its ClearIconCommand runs
+                var field = Named(arg);
+                SetProperty(field, "Text", null);
+                (Get(field, "ClearIconCommand") as ICommand)?.Execute(null);
                 break;
             case "answer": FormsAppCompatActivity.DialogAnswers.Enqueue(arg); break;
             case "back": _activity.OnBackPressed(); break;

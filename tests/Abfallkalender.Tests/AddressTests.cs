@@ -36,11 +36,13 @@ namespace Abfallkalender.Tests
         public void AddressPageOffersMatchingStreetsItsNumbersAndIgnoresOkWithoutAStreet()
         {
             string output = app.Run(AppRun.NewPhone(), "tap Adresse auswählen", "tap OK", "type StreetEdit gasse", "type StreetEdit Nirgendwo",
-                "type StreetEdit bahn", "pick StreetEdit Bahnhofstraße");
+                "type StreetEdit bahn", "pick StreetEdit Bahnhofstraße", "clear StreetEdit");
             Assert.Contains("(AddressPage)", AppRun.After(output, "tap OK"));
             Assert.Contains("suggestions: \"Mühlgasse\"\n", AppRun.After(output, "type StreetEdit gasse"));
             Assert.Contains("suggestions: \n", AppRun.After(output, "type StreetEdit Nirgendwo"));
             Assert.Contains("items: \"2\" | \"4\" | \"6\" | \"8\" | \"10b - 14\" | \"16 - 20a\"", AppRun.After(output, "pick StreetEdit"));
+            // the street's clear icon hides the house numbers
+            Assert.DoesNotContain("HouseNumberComboBox", AppRun.After(output, "clear StreetEdit"));
             Assert.DoesNotContain("unhandled exception", output);
         }
 

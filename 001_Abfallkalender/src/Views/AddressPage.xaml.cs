@@ -79,8 +79,8 @@ namespace Abfallkalender.Views
                 Grid.SetColumn(deleteButton, 1);
                 deleteButton.ShowIcon = true;
                 deleteButton.ImageSource = ImageSource.FromFile("deleteB32.png");
-                // Every card's delete button shares one handler on the page, which finds the
-                // address through the button's parent grid.
+                // Every card's delete button shares one handler on the page, which hands the
+                // pressed button on to the view model's DeleteCommand.
                 deleteButton.Clicked += root.Bt_DeleteAdddress_Clicked;
                 deleteButton.BackgroundColor = Color.White;
                 deleteButton.CornerRadius = new Thickness(6d);
