@@ -20,11 +20,7 @@ builder.Services.ConfigureHttpJsonOptions(o =>
 });
 var app = builder.Build();
 var data = Data.Load(builder.Configuration["data"] ?? Path.Combine(AppContext.BaseDirectory, "data.json"));
-// The app calls GetEmptyingsByStreetNameAndNumber with one URL for two parsers (a list, or an object of lists);
-// a list is the default, `--emptyings object` answers the object.
-var emptyingsAsObject = builder.Configuration["emptyings"] == "object";
 var regs = new List<Registration>();
-var complaints = new List<ComplaintModel>();
 var testNotifications = new List<string>();
 string[] address = ["streetName", "houseNumberStart", "houseNumberStartExtra", "houseNumberEnd", "houseNumberEndExtra"];
 
@@ -37,8 +33,6 @@ web.MapGet("/GetHouseNumbersByStreetName", (HttpRequest r) => Query(r, ["streetN
         HouseNumberStart = n.Start, HouseNumberStartExtra = Null(n.Extra), HouseNumberEnd = Null(n.End), HouseNumberEndExtra = Null(n.EndExtra),
         DisplayNumber = n.End == "" ? n.Start + n.Extra : $"{n.Start}{n.Extra} - {n.End}{n.EndExtra}",
     }).ToList())));
-web.MapGet("/GetAllWasteTypes", (HttpRequest r) =>
-    Answer(r, data.WasteTypes.Select(t => new { ID = t.Id, t.Name }).ToList()));
 web.MapGet("/GetAllWasteTypesFromLocation", (HttpRequest r) => Query(r, address, q =>
     Answer(r, data.PickupsAt(q).Select(p => new { ID = p.Kind.Id, p.Kind.Name }).ToList())));
 web.MapGet("/GetEmptyingsByStreetNameAndNumber", (HttpRequest r) => Query(r, address, q =>
@@ -49,9 +43,7 @@ web.MapGet("/GetEmptyingsByStreetNameAndNumber", (HttpRequest r) => Query(r, add
         BmsWasteTypeId = p.Kind.Id, BmsWasteTypeName = p.Kind.Name, Deadline = d, Size = p.Bin, SizeName = p.BinText,
         p.Cycle, CycleAsText = p.CycleText, EmptyingCount = i + 1, EmptyingCountCycle = 52 / p.Cycle,
     })).OrderBy(a => a.Deadline).ThenBy(a => a.BmsWasteTypeId).ToList();
-    return emptyingsAsObject
-        ? Answer(r, all.GroupBy(a => a.BmsWasteTypeName).ToDictionary(g => g.Key, g => g.ToList()))
-        : Answer(r, all);
+    return Answer(r, all);
 }));
 web.MapGet("/GetNextEmptyingsFromLocation", (HttpRequest r) => Query(r, address, q =>
 {
@@ -68,8 +60,6 @@ web.MapGet("/GetAllPointObjects", (HttpRequest r) => Answer(r, data.Points.Selec
     ID = p.Id, AppDisplayName = p.Name, p.Lat, p.Lon, BmsPointObjectTypeId = p.Type,
     BmsPointObjectTypeName = data.PointTypes.First(t => t.Id == p.Type).Name, p.Remark,
 }).ToList()));
-web.MapGet("/GetAllCrmTicketIssues", (HttpRequest r) =>
-    Answer(r, data.TicketIssues.Select(i => new { ID = i.Id, i.Name, IsNoPictureRequiered = i.NoPicture }).ToList()));
 web.MapGet("/GetAllWasteAbcTypes", (HttpRequest r) =>
     Answer(r, data.WasteAbc.OrderBy(e => e.Name).Select(e => new { ID = e.Id, e.Name, Text = e.Remark }).ToList()));
 web.MapGet("/GetWasteAbcTypeById", (HttpRequest r) => Query(r, ["wasteAbcTypeId"], q =>
@@ -86,32 +76,13 @@ web.MapGet("/GetWasteAbcTypeById", (HttpRequest r) => Query(r, ["wasteAbcTypeId"
 var main = app.MapGroup("/BmsAbfallkalenderNotificationWebservice/Main");
 main.MapPost("/InsertDeviceTokenFromApp", (HttpRequest r) => Body<DeviceTokenModel>(r, m => Insert(r, m, false)));
 main.MapPost("/InsertDeviceTokenFromAppMultiAddress", (HttpRequest r) => Body<DeviceTokenModel>(r, m => Insert(r, m, true)));
-main.MapPost("/UpdateUserDataGeneric", (HttpRequest r) => Body<UserDataModel>(r, m =>
-{
-    lock (regs)
-    {
-        var reg = regs.FirstOrDefault(x => x.UniqueUserId == m.UniqueUserId);
-        if (reg != null)
-        {
-            if (!string.IsNullOrEmpty(m.DeviceToken)) reg.DeviceToken = m.DeviceToken;
-            (reg.Days, reg.NotificationTime, reg.EnableNotification, reg.WasteTypeNames) = (m.Days, m.NotificationTime, m.EnableNotification, m.WasteTypeNames ?? []);
-        }
-        return Answer(r, reg != null, Show(m));
-    }
-}));
-main.MapPost("/UpdateDeviceToken", (HttpRequest r) => Body<TokenSwapModel>(r, m => Swap(r, m)));
 main.MapPost("/UpdateDeviceTokenMultiAddress", (HttpRequest r) => Body<TokenSwapModel>(r, m => Swap(r, m)));
 main.MapGet("/GetGenericDeviceTokenFromUniqueId", (HttpRequest r) => ById(r, reg => reg == null ? Answer(r, null, status: 404) : Answer(r, new
 {
-    reg.AppId, reg.Os, reg.Days, reg.DeviceToken, reg.EnableNotification, BmsLocationId = reg.LocationId, reg.IsRegistered,
+    reg.AppId, reg.Os, reg.Days, reg.DeviceToken, reg.EnableNotification, BmsLocationId = reg.LocationId,
     reg.UniqueUserId, DeviceTokenWasteTypes = reg.WasteTypeNames,
 })));
 main.MapGet("/DeleteTokenByUniqueUserId", (HttpRequest r) => ById(r, reg => Answer(r, reg != null && regs.Remove(reg))));
-main.MapGet("/RegisterToken", (HttpRequest r) => ById(r, reg =>
-{
-    if (reg != null) reg.IsRegistered = true;
-    return Answer(r, reg != null);
-}));
 main.MapPost("/DeleteTokenLocationsByTokenAndAddressMultiAddress", (HttpRequest r) => Body<DeviceTokenModel>(r, m =>
 {
     lock (regs) return Answer(r, regs.RemoveAll(x => x.DeviceToken == m.DeviceToken && x.Is(m.StreetName, m.HouseNumber)) > 0, Show(m));
@@ -119,13 +90,6 @@ main.MapPost("/DeleteTokenLocationsByTokenAndAddressMultiAddress", (HttpRequest 
 main.MapGet("/DeleteAllTokenLocationsByTokenMultiAddress", (HttpRequest r) => Query(r, ["DeviceToken"], q =>
 {
     lock (regs) return Answer(r, q[0] != "" && regs.RemoveAll(x => x.DeviceToken == q[0]) > 0);
-}));
-main.MapPost("/InsertComplainWithIssueFromApp", (HttpRequest r) => Body<ComplaintModel>(r, m =>
-{
-    var shown = Show(m with { PictureBinary = $"<{m.PictureBinary?.Length ?? 0} chars>" });
-    if (!data.TicketIssues.Any(i => i.Id == m.BmsCrmTicketIssueId)) return Answer(r, false, shown);
-    lock (complaints) complaints.Add(m);
-    return Answer(r, true, $"{shown} (complaint #{complaints.Count})");
 }));
 main.MapGet("/SendOneTESTNotificationsMultiAddresses", (HttpRequest r) => Query(r, ["DeviceToken", "Message", "AppId"], q =>
 {
@@ -202,17 +166,14 @@ static IResult Answer(HttpRequest r, object? answer, string? input = null, int s
 }
 
 record DeviceTokenModel(string? StreetName, string? HouseNumber, string? Os, string? DeviceToken, int Days, int NotificationTime, string? AppId, string[]? WasteTypeNames);
-record UserDataModel(string? DeviceToken, Guid UniqueUserId, int Days, int NotificationTime, bool EnableNotification, string[]? WasteTypeNames);
 record TokenSwapModel(string? OldDeviceToken, string? NewDeviceToken);
-record ComplaintModel(string? Os, string? AppId, string? FirstName, string? LastName, string? Email, string? PhoneNumber, string? Comment,
-    double Latitude, double Longitude, string? PictureBinary, string? DeviceToken, int BmsCrmTicketIssueId);
 
 class Registration
 {
     public Guid UniqueUserId { get; } = Guid.NewGuid();
     public string DeviceToken = "", AppId = "", Os = "", StreetName = "", HouseNumber = "";
     public int LocationId, Days, NotificationTime;
-    public bool EnableNotification = true, IsRegistered;
+    public bool EnableNotification = true;
     public string[] WasteTypeNames = [];
     public bool Is(string? street, string? number) => Data.Same(StreetName, street) && Data.Same(HouseNumber.Replace(" ", ""), number?.Replace(" ", ""));
 }
@@ -232,7 +193,6 @@ record WasteType(int Id, string Name);
 record Street(string Name, List<string> Numbers, List<Pickup> Pickups);
 record PointType(int Id, string Name);
 record Point(int Id, int Type, string Name, double Lat, double Lon, string? Remark);
-record TicketIssue(int Id, string Name, bool NoPicture);
 record Disposal(string Name, string? Link);
 record AbcEntry(int Id, string Name, string Remark, List<Disposal> Disposals);
 
@@ -254,7 +214,7 @@ record Pickup(string Type, string Weekday, int Cycle, int Bin, int WeekOffset)
     }
 }
 
-record Data(List<WasteType> WasteTypes, List<Street> Streets, List<PointType> PointTypes, List<Point> Points, List<TicketIssue> TicketIssues, List<AbcEntry> WasteAbc)
+record Data(List<WasteType> WasteTypes, List<Street> Streets, List<PointType> PointTypes, List<Point> Points, List<AbcEntry> WasteAbc)
 {
     public static readonly JsonSerializerOptions LogJson = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 

@@ -79,7 +79,7 @@ namespace DevExpress.XamarinForms.Editors
     }
 
     /// <summary>A drop-down choice. Setting SelectedItem (or SelectedIndex) acts as the user's pick:
-    /// the two-way binding gets the item, then SelectionChanged and SelectionChangedCommand follow.</summary>
+    /// the two-way binding gets the item, then SelectionChangedCommand follows.</summary>
     public class ComboBoxEdit : ItemsEditBase
     {
         public static readonly BindableProperty SelectedItemProperty =
@@ -87,8 +87,6 @@ namespace DevExpress.XamarinForms.Editors
                 propertyChanged: (b, o, n) => ((ComboBoxEdit)b).OnSelectionChanged(n));
         public static readonly BindableProperty SelectionChangedCommandProperty =
             BindableProperty.Create(nameof(SelectionChangedCommand), typeof(ICommand), typeof(ComboBoxEdit), null);
-
-        public event EventHandler SelectionChanged;
 
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
         public ICommand SelectionChangedCommand { get => (ICommand)GetValue(SelectionChangedCommandProperty); set => SetValue(SelectionChangedCommandProperty, value); }
@@ -98,25 +96,15 @@ namespace DevExpress.XamarinForms.Editors
 
         void OnSelectionChanged(object item)
         {
-            SelectionChanged?.Invoke(this, EventArgs.Empty);
             ICommand command = SelectionChangedCommand;
             if (command != null && command.CanExecute(item))
                 command.Execute(item);
         }
     }
 
-    public enum AutoCompleteEditTextChangeReason { UserInput, SuggestionChosen }
-
-    public class AutoCompleteEditTextChangedEventArgs : EventArgs
-    {
-        public AutoCompleteEditTextChangedEventArgs(AutoCompleteEditTextChangeReason reason) { Reason = reason; }
-        public AutoCompleteEditTextChangeReason Reason { get; }
-    }
-
-    /// <summary>A text box with suggestions from ItemsSource. Setting Text counts as typing (TextChanged,
-    /// reason UserInput, and a chosen suggestion that no longer matches is dropped); setting ChosenSuggestion
-    /// counts as tapping a suggestion (Text becomes its display text, TextChanged with reason SuggestionChosen,
-    /// then SuggestionChosenCommand runs with the item).</summary>
+    /// <summary>A text box with suggestions from ItemsSource. Setting Text counts as typing (a chosen suggestion
+    /// that no longer matches is dropped); setting ChosenSuggestion counts as tapping a suggestion (Text becomes
+    /// its display text, then SuggestionChosenCommand runs with the item).</summary>
     public class AutoCompleteEdit : ItemsEditBase
     {
         public static readonly BindableProperty TextProperty =
@@ -129,8 +117,6 @@ namespace DevExpress.XamarinForms.Editors
             BindableProperty.Create(nameof(SuggestionChosenCommand), typeof(ICommand), typeof(AutoCompleteEdit), null);
 
         bool choosing;
-
-        public event EventHandler<AutoCompleteEditTextChangedEventArgs> TextChanged;
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public object ChosenSuggestion { get => GetValue(ChosenSuggestionProperty); set => SetValue(ChosenSuggestionProperty, value); }
@@ -149,8 +135,6 @@ namespace DevExpress.XamarinForms.Editors
                 ChosenSuggestion = null;
                 choosing = false;
             }
-            TextChanged?.Invoke(this, new AutoCompleteEditTextChangedEventArgs(
-                choosing ? AutoCompleteEditTextChangeReason.SuggestionChosen : AutoCompleteEditTextChangeReason.UserInput));
         }
 
         void OnSuggestionChosen(object item)

@@ -23,5 +23,5 @@ namespace DevExpress.XamarinForms.Navigation
 namespace DevExpress.XamarinForms.Core
 {
     // The app only imports this namespace (NotificationsPage); a namespace needs a type to exist.
-    public static class Initializer { public static void Init() { } }
+    public static class Initializer { }
 }

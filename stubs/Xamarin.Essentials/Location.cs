@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
-    public enum DistanceUnits { Kilometers, Miles }
+    public enum DistanceUnits { Kilometers }
 
     public class Location
     {
@@ -14,7 +14,7 @@ namespace Xamarin.Essentials
         public double Latitude { get; set; }
         public double Longitude { get; set; }
 
-        /// <summary>Great-circle distance (haversine, mean earth radius 6371 km).</summary>
+        /// <summary>Great-circle distance in kilometres (haversine, mean earth radius 6371 km).</summary>
         public static double CalculateDistance(Location locationStart, Location locationEnd, DistanceUnits units)
         {
             if (locationStart == null) throw new ArgumentNullException(nameof(locationStart));
@@ -24,19 +24,16 @@ namespace Xamarin.Essentials
             double dLon = (locationEnd.Longitude - locationStart.Longitude) * rad;
             double a = Math.Pow(Math.Sin(dLat / 2), 2)
                 + Math.Cos(locationStart.Latitude * rad) * Math.Cos(locationEnd.Latitude * rad) * Math.Pow(Math.Sin(dLon / 2), 2);
-            double km = 2 * 6371 * Math.Asin(Math.Min(1, Math.Sqrt(a)));
-            return units == DistanceUnits.Miles ? km / 1.609344 : km;
+            return 2 * 6371 * Math.Asin(Math.Min(1, Math.Sqrt(a)));
         }
     }
 
     public enum GeolocationAccuracy { Default }
 
+    /// <summary>The position comes from the environment at once, so accuracy and timeout are not kept.</summary>
     public class GeolocationRequest
     {
-        public GeolocationRequest(GeolocationAccuracy accuracy, TimeSpan timeout) { DesiredAccuracy = accuracy; Timeout = timeout; }
-
-        public GeolocationAccuracy DesiredAccuracy { get; set; }
-        public TimeSpan Timeout { get; set; }
+        public GeolocationRequest(GeolocationAccuracy accuracy, TimeSpan timeout) { }
     }
 
     /// <summary>The position is taken from ABFALLKALENDER_LOCATION=lat,lon (invariant culture); unset means no fix (null).</summary>

@@ -41,7 +41,7 @@ namespace Abfallkalender.Tests
             string points = string.Join(",", Enumerable.Range(1, 800).Select(i =>
                 $"{{\"id\":{i},\"type\":{i % 2 + 1},\"name\":\"P{i}\",\"lat\":{50 + i / 10000.0:0.0000},\"lon\":8.7,\"remark\":\"\"}}"));
             string data = Path.Combine(AppRun.NewPhone(), "points.json");
-            File.WriteAllText(data, "{\"wasteTypes\":[],\"streets\":[],\"ticketIssues\":[],\"wasteAbc\":[],"
+            File.WriteAllText(data, "{\"wasteTypes\":[],\"streets\":[],\"wasteAbc\":[],"
                 + "\"pointTypes\":[{\"id\":1,\"name\":\"Glascontainer\"},{\"id\":2,\"name\":\"Altkleidercontainer\"}],\"points\":[" + points + "]}");
             using var big = new AppRun(data);
 

@@ -47,13 +47,12 @@ namespace Abfallkalender.Tests
         }
 
         [Fact]
-        public async Task MapPointsTicketIssuesAndWasteAbc()
+        public async Task MapPointsAndWasteAbc()
         {
             var types = (await WebServices.Instance.GetAllPointObjectTypesAsync(Token())).ToList();
             var points = (await WebServices.Instance.GetAllPointObjectsAsync(Token())).ToList();
             Assert.NotEmpty(points);
             Assert.All(points, p => Assert.Contains(types, t => t.ID == p.BmsPointObjectTypeId));
-            Assert.NotEmpty(await WebServices.Instance.GetAllCrmTicketIssuesAsync(Token()));
 
             var abc = (await WebServices.Instance.GetAllABCAsync(Token())).ToList();
             var entry = await WebServices.Instance.GetAllABCTypeIdAsync(int.Parse(abc[0].ID), Token());
@@ -69,7 +68,7 @@ namespace Abfallkalender.Tests
             Assert.NotNull(id);
             Assert.Equal("old-token", (await WebServices.Instance.GetGenericDeviceTokenFromUniqueIdAsync(id.ToString(), Token())).DeviceToken);
 
-            Assert.True(await WebServices.Instance.UpdateDeviceTokenAsync(new UpdateDeviceTokenModel { OldDeviceToken = "old-token", NewDeviceToken = "new-token" }, Token()));
+            Assert.True(await WebServices.Instance.UpdateDeviceTokenMultiAddressAsync(new UpdateDeviceTokenModel { OldDeviceToken = "old-token", NewDeviceToken = "new-token" }, Token()));
             Assert.Equal("new-token", (await WebServices.Instance.GetGenericDeviceTokenFromUniqueIdAsync(id.ToString(), Token())).DeviceToken);
             Assert.True(await WebServices.Instance.TestSendNotificationsync("new-token", "Test", "OF", Token()));
 

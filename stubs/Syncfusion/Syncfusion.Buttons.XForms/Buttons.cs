@@ -34,15 +34,11 @@ namespace Syncfusion.XForms.Buttons
     /// <summary>Colors of the default switch look in the state T (OnState or OffState).</summary>
     public class DefaultSwitchSettings<T> : SwitchSettings { }
 
-    public class SwitchStateChangedEventArgs : EventArgs
-    {
-        public SwitchStateChangedEventArgs(bool newValue) { NewValue = newValue; }
-        public bool NewValue { get; }
-    }
+    /// <summary>The app's handlers read the switch's BindingContext, not the args.</summary>
+    public class SwitchStateChangedEventArgs : EventArgs { }
 
     /// <summary>
-    /// On/off switch. Setting IsOn (by code, a binding or a touch) raises StateChanged with the new
-    /// value and moves the switch to its "On" or "Off" visual state, whose setters apply SwitchSettings.
+    /// On/off switch. Setting IsOn (by code, a binding or a touch) raises StateChanged and moves the switch to its "On" or "Off" visual state, whose setters apply SwitchSettings.
     /// </summary>
     public class SfSwitch : View
     {
@@ -60,7 +56,7 @@ namespace Syncfusion.XForms.Buttons
         void OnStateChanged(bool isOn)
         {
             ChangeVisualState();
-            StateChanged?.Invoke(this, new SwitchStateChangedEventArgs(isOn));
+            StateChanged?.Invoke(this, new SwitchStateChangedEventArgs());
         }
 
         protected override void ChangeVisualState()

@@ -4,11 +4,8 @@ using Xamarin.Forms;
 
 namespace Syncfusion.SfRangeSlider.XForms
 {
-    public class ValueEventArgs : EventArgs
-    {
-        public ValueEventArgs(double value) { Value = value; }
-        public double Value { get; }
-    }
+    /// <summary>The app's handler reads the view model, not the args.</summary>
+    public class ValueEventArgs : EventArgs { }
 
     public class SfRangeSlider : View
     {
@@ -22,7 +19,7 @@ namespace Syncfusion.SfRangeSlider.XForms
         public double Value
         {
             get => (double)GetValue(ValueProperty);
-            set { SetValue(ValueProperty, value); ValueChanging?.Invoke(this, new ValueEventArgs(value)); }
+            set { SetValue(ValueProperty, value); ValueChanging?.Invoke(this, new ValueEventArgs()); }
         }
         public double Minimum { get => (double)GetValue(MinimumProperty); set => SetValue(MinimumProperty, value); }
         public double Maximum { get => (double)GetValue(MaximumProperty); set => SetValue(MaximumProperty, value); }
