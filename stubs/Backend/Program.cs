@@ -1,4 +1,5 @@
-// Stand-in for the app's two servers, the Webservice and the notification service: answers computed from data.json and today's date.
+// Stand-in for the app's two servers, the Webservice and the notification service: answers computed from data.json and today's date;
+// push registrations kept in a JSON file.
 using System.Collections;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -20,7 +21,11 @@ builder.Services.ConfigureHttpJsonOptions(o =>
 });
 var app = builder.Build();
 var data = Data.Load(builder.Configuration["data"] ?? Path.Combine(AppContext.BaseDirectory, "data.json"));
-var regs = new List<Registration>();
+// Push registrations are kept in one JSON file (--registrations, else under the local application data folder),
+// read here and written at each change, so a restarted server still knows them, as a real one does.
+var regsFile = builder.Configuration["registrations"]
+    ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Abfallkalender", "server-registrations.json");
+var regs = File.Exists(regsFile) ? JsonSerializer.Deserialize<List<Registration>>(File.ReadAllText(regsFile), Registration.Json)! : [];
 var testNotifications = new List<string>();
 string[] address = ["streetName", "houseNumberStart", "houseNumberStartExtra", "houseNumberEnd", "houseNumberEndExtra"];
 
@@ -82,14 +87,14 @@ main.MapGet("/GetGenericDeviceTokenFromUniqueId", (HttpRequest r) => ById(r, reg
     reg.AppId, reg.Os, reg.Days, reg.DeviceToken, reg.EnableNotification, BmsLocationId = reg.LocationId,
     reg.UniqueUserId, DeviceTokenWasteTypes = reg.WasteTypeNames,
 })));
-main.MapGet("/DeleteTokenByUniqueUserId", (HttpRequest r) => ById(r, reg => Answer(r, reg != null && regs.Remove(reg))));
+main.MapGet("/DeleteTokenByUniqueUserId", (HttpRequest r) => ById(r, reg => Answer(r, Saved(reg != null && regs.Remove(reg)))));
 main.MapPost("/DeleteTokenLocationsByTokenAndAddressMultiAddress", (HttpRequest r) => Body<DeviceTokenModel>(r, m =>
 {
-    lock (regs) return Answer(r, regs.RemoveAll(x => x.DeviceToken == m.DeviceToken && x.Is(m.StreetName, m.HouseNumber)) > 0, Show(m));
+    lock (regs) return Answer(r, Saved(regs.RemoveAll(x => x.DeviceToken == m.DeviceToken && x.Is(m.StreetName, m.HouseNumber)) > 0), Show(m));
 }));
 main.MapGet("/DeleteAllTokenLocationsByTokenMultiAddress", (HttpRequest r) => Query(r, ["DeviceToken"], q =>
 {
-    lock (regs) return Answer(r, q[0] != "" && regs.RemoveAll(x => x.DeviceToken == q[0]) > 0);
+    lock (regs) return Answer(r, Saved(q[0] != "" && regs.RemoveAll(x => x.DeviceToken == q[0]) > 0));
 }));
 main.MapGet("/SendOneTESTNotificationsMultiAddresses", (HttpRequest r) => Query(r, ["DeviceToken", "Message", "AppId"], q =>
 {
@@ -120,6 +125,7 @@ IResult Insert(HttpRequest r, DeviceTokenModel m, bool multi)
             LocationId = location, Days = m.Days, NotificationTime = m.NotificationTime, WasteTypeNames = m.WasteTypeNames ?? [],
         };
         regs.Add(reg);
+        Saved(true);
         return Answer(r, reg.UniqueUserId, $"{Show(m)} (replaced {replaced}, {regs.Count} held)");
     }
 }
@@ -131,7 +137,7 @@ IResult Swap(HttpRequest r, TokenSwapModel m)
     {
         var found = regs.Where(x => x.DeviceToken == m.OldDeviceToken).ToList();
         found.ForEach(x => x.DeviceToken = m.NewDeviceToken);
-        return Answer(r, found.Count > 0, Show(m));
+        return Answer(r, Saved(found.Count > 0), Show(m));
     }
 }
 
@@ -140,6 +146,17 @@ IResult ById(HttpRequest r, Func<Registration?, IResult> act) => Query(r, ["uniq
     if (!Guid.TryParse(q[0], out var id)) return Answer(r, null, status: 400);
     lock (regs) return act(regs.FirstOrDefault(x => x.UniqueUserId == id));
 });
+
+// Writes the registrations to their file when they changed (called under the lock); returns whether they did.
+bool Saved(bool changed)
+{
+    if (changed)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(regsFile))!);
+        File.WriteAllText(regsFile, JsonSerializer.Serialize(regs, Registration.Json));
+    }
+    return changed;
+}
 
 static DateTime Today() => DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified);
 static string? Null(string s) => s == "" ? null : s;
@@ -170,7 +187,8 @@ record TokenSwapModel(string? OldDeviceToken, string? NewDeviceToken);
 
 class Registration
 {
-    public Guid UniqueUserId { get; } = Guid.NewGuid();
+    public static readonly JsonSerializerOptions Json = new() { IncludeFields = true, WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+    public Guid UniqueUserId { get; init; } = Guid.NewGuid();
     public string DeviceToken = "", AppId = "", Os = "", StreetName = "", HouseNumber = "";
     public int LocationId, Days, NotificationTime;
     public bool EnableNotification = true;

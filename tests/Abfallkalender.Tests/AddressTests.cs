@@ -71,16 +71,20 @@ namespace Abfallkalender.Tests
         [Fact]
         public void RefreshedTokenIsStoredAndSwappedOnTheServer()
         {
-            string phone = AppRun.NewPhone();
-            app.Run(phone, "show");
-            string storage = Path.Combine(phone, "Abfallkalender", "essentials.json");
-            string token = File.ReadAllText(Path.Combine(phone, "Abfallkalender", "push-token")).Trim();
+            // As ./start.sh does, each start of the app gets a fresh server that keeps the registrations in one file.
+            string phone = AppRun.NewPhone(), registrations = Path.Combine(phone, "registrations.json");
+            string storage = Path.Combine(phone, "Abfallkalender", "essentials.json"), tokenFile = Path.Combine(phone, "Abfallkalender", "push-token");
+            using (var first = new AppRun(null, registrations))
+                first.Run(phone, ChooseBahnhofstrasse4.Concat(new[] { "go Erinnerungen", "toggle AcceptSwitch", "toggle Papier" }).ToArray());
+            string token = File.ReadAllText(tokenFile).Trim();
             Assert.Contains("\"Token\": \"" + token + "\"", File.ReadAllText(storage));
 
-            File.WriteAllText(storage, File.ReadAllText(storage).Replace(token, "older-token"));
-            app.Run(phone, "show");
-            Assert.Contains("UpdateDeviceTokenMultiAddress {\"OldDeviceToken\":\"older-token\",\"NewDeviceToken\":\"" + token + "\"}", app.BackendLog);
-            Assert.Contains("\"Token\": \"" + token + "\"", File.ReadAllText(storage));
+            File.Delete(tokenFile); // the push service hands out a new token at the next start
+            using var second = new AppRun(null, registrations);
+            second.Run(phone, "show");
+            string refreshed = File.ReadAllText(tokenFile).Trim();
+            Assert.Contains("UpdateDeviceTokenMultiAddress {\"OldDeviceToken\":\"" + token + "\",\"NewDeviceToken\":\"" + refreshed + "\"} -> true", second.BackendLog);
+            Assert.Contains("\"Token\": \"" + refreshed + "\"", File.ReadAllText(storage));
         }
 
         static System.Collections.Generic.List<System.DateTime> AllDates(string screen) => screen.Split('\n')

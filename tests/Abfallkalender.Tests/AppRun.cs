@@ -30,15 +30,17 @@ namespace Abfallkalender.Tests
             App.DataService.SettingsRepository = new Settings.Implementation.SettingsRepository();
         }
 
-        /// <summary>A server stand-in answering from another data file (its --data).</summary>
-        internal AppRun(string data)
+        /// <summary>A server stand-in answering from another data file (its --data), keeping the push registrations
+        /// in the given file (its --registrations; a fresh one if null), as a restarted server finds them.</summary>
+        internal AppRun(string data, string registrations = null)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             Server = $"http://127.0.0.1:{port}/";
-            backend = Start("Backend", "--urls http://127.0.0.1:" + port + (data != null ? $" --data \"{data}\"" : ""), null);
+            registrations ??= Path.Combine(NewPhone(), "registrations.json");
+            backend = Start("Backend", $"--urls http://127.0.0.1:{port} --registrations \"{registrations}\"" + (data != null ? $" --data \"{data}\"" : ""), null);
             backend.OutputDataReceived += (s, e) => { lock (backendLog) backendLog.WriteLine(e.Data); };
             backend.BeginOutputReadLine();
             for (int i = 0; i < 100 && !BackendLog.Contains("Now listening"); i++)
