@@ -78,8 +78,8 @@ static class Launcher
             case "tap": Tap(arg); break;
             case "type": WithNamed(arg, TypeInto); break;
             case "pick": WithNamed(arg, Pick); break;
-            case "toggle": // the switch named NAME, or the one in the list item that shows NAME
-                var element = ItemViews.Keys.FirstOrDefault(v => Within(v).Any(c => TextOf(c) == arg)) is Element row
+            case "toggle": // the switch named NAME, or the one in the first list item that shows NAME and holds one
+                var element = ItemViews.Keys.FirstOrDefault(v => Within(v).Any(c => TextOf(c) == arg) && Within(v).Any(c => Toggle(c) != null)) is Element row
                     ? Within(row).First(c => Toggle(c) != null) : Named(arg);
                 var toggle = Toggle(element) ?? throw new InvalidOperationException(arg + " has nothing to toggle");
                 toggle.SetValue(element, !(toggle.GetValue(element) as bool? ?? false));
