@@ -25,7 +25,9 @@ namespace Xamarin.Forms
         sealed class AndroidPlatformServices : IPlatformServices
         {
             public string RuntimePlatform => Device.Android;
-            public OSAppTheme RequestedTheme => OSAppTheme.Light;
+            /// <summary>The phone's light or dark mode: Dark when ABFALLKALENDER_THEME=Dark, read each time the app asks; else Light.</summary>
+            public OSAppTheme RequestedTheme =>
+                string.Equals(Environment.GetEnvironmentVariable("ABFALLKALENDER_THEME"), "Dark", StringComparison.OrdinalIgnoreCase) ? OSAppTheme.Dark : OSAppTheme.Light;
             public bool IsInvokeRequired => !Looper.IsMainThread;
             public void BeginInvokeOnMainThread(Action action) => Looper.Post(action);
 

@@ -37,6 +37,7 @@ namespace Abfallkalender.Tests
             Assert.NotEmpty(themes.OfType<LightTheme>());
             Assert.Empty(themes.OfType<DarkTheme>());
 
+            Environment.SetEnvironmentVariable("ABFALLKALENDER_THEME", "Dark"); // the phone goes dark while the app sleeps
             foreach (Action step in new Action[] { activity.PerformPause, activity.PerformResume })
             {
                 var data = App.DataService;
@@ -44,6 +45,9 @@ namespace Abfallkalender.Tests
                 Looper.Run(step);
                 Assert.True(data.NeedReloadStartPage && data.NeedReloadAppointmentsPage && data.NeedReloadCalenderPage && data.NeedReloadNotificationPage && data.NeedReloadAddressPage);
             }
+            Environment.SetEnvironmentVariable("ABFALLKALENDER_THEME", null);
+            Assert.NotEmpty(themes.OfType<DarkTheme>());
+            Assert.Empty(themes.OfType<LightTheme>());
         }
     }
 }
