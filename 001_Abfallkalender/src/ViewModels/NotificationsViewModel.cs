@@ -997,8 +997,8 @@ namespace Abfallkalender.ViewModels
         }
         /// <summary>
         /// Loads the SQLite row on first use and keeps a copy of it, as it was before this change,
-        /// in LastSavedSQLAdress for ReplaceBacklastSQLAddress. An existing GUID is never overwritten. Only an empty one is
-        /// filled.
+        /// in LastSavedSQLAdress for ReplaceBacklastSQLAddress. An existing GUID is never
+        /// overwritten. Only an empty one is filled.
         /// </summary>
         async void SaveWasteTypeSQL(string MyWasteTypeForSave, int NotificationTime, int NotificationDaysBefore, string XGUID)
         {
