@@ -54,6 +54,14 @@ namespace Abfallkalender.Tests
 
             await database.DeleteAddress(Address("Mühlgasse", "2", "a"));
             Assert.Equal(new[] { "b" }, (await database.GetAllAddressAsync()).Select(a => a.HouseNumberExtra));
+
+            // an address saved twice is kept once, and the row handed back is the one stored
+            await database.SaveAddress(new LocalAddress { Street = "Mühlgasse", HouseNumber = "3", HouseNumberExtra = "", HouseNumberEnd = "", HouseNumberExtraEnd = "" });
+            await database.SaveAddress(new LocalAddress { Street = "Mühlgasse", HouseNumber = "3", HouseNumberExtra = "", HouseNumberEnd = "", HouseNumberExtraEnd = "" });
+            var row = await database.GetOneAdressAsync(Address("Mühlgasse", "3"));
+            row.WasteTypeSelected = "Papier;";
+            Assert.Equal(1, await database.UpdateAddress(row));
+            Assert.Equal(new[] { "Papier;" }, (await database.GetAllAddressAsync()).Where(a => a.HouseNumber == "3").Select(a => a.WasteTypeSelected));
         }
     }
 }

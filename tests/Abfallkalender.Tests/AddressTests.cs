@@ -63,6 +63,21 @@ namespace Abfallkalender.Tests
         }
 
         [Fact]
+        public void AllAddressesStaySortedWhenAnEarlierReplyComesLate()
+        {
+            string phone = AppRun.NewPhone();
+            app.Run(phone, ChooseBahnhofstrasse4.Concat(AddAmMainufer4a).Append("pick MyAddressComboBox - ALLE -").ToArray());
+
+            // Am Mainufer is asked first, and its reply comes after Bahnhofstraße's
+            string slow = app.Line(call => call.Contains("GetNextEmptyingsFromLocation?streetName=Am Mainufer") ? 1500 : 0);
+            string all = app.Run(phone, new System.Collections.Generic.Dictionary<string, string> { ["ABFALLKALENDER_SERVER"] = slow }, "show");
+            all = AppRun.After(all, "show");
+            Assert.Contains("Label \"Am Mainufer, 4a\"", all);
+            Assert.Contains("Label \"Bahnhofstraße, 4\"\n    Label \"", all);
+            Assert.Equal(AllDates(all).OrderBy(d => d), AllDates(all));
+        }
+
+        [Fact]
         public void PickupExportedToTheCalendar()
         {
             string output = app.Run(AppRun.NewPhone(), ChooseBahnhofstrasse4.Append("tap Export zu Kalender").ToArray());

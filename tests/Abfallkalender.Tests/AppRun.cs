@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Abfallkalender.Tests
@@ -19,6 +21,7 @@ namespace Abfallkalender.Tests
         static readonly string Configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
         readonly Process backend;
         readonly StringWriter backendLog = new StringWriter();
+        readonly List<HttpListener> lines = new List<HttpListener>();
 
         public string Server { get; }
 
@@ -34,10 +37,7 @@ namespace Abfallkalender.Tests
         /// in the given file (its --registrations; a fresh one if null), as a restarted server finds them.</summary>
         internal AppRun(string data, string registrations = null)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = FreePort();
             Server = $"http://127.0.0.1:{port}/";
             registrations ??= Path.Combine(NewPhone(), "registrations.json");
             backend = Start("Backend", $"--urls http://127.0.0.1:{port} --registrations \"{registrations}\"" + (data != null ? $" --data \"{data}\"" : ""), null);
@@ -45,6 +45,55 @@ namespace Abfallkalender.Tests
             backend.BeginOutputReadLine();
             for (int i = 0; i < 100 && !BackendLog.Contains("Now listening"); i++)
                 Thread.Sleep(100);
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>A line to this server that holds back or fails the calls its rule names, as a slow or broken network does:
+        /// the rule gets each call's path and query, unescaped, and answers a delay in ms, or -1 for a failed call (500).</summary>
+        public string Line(Func<string, int> rule)
+        {
+            string line = $"http://127.0.0.1:{FreePort()}/";
+            var listener = new HttpListener();
+            listener.Prefixes.Add(line);
+            listener.Start();
+            lines.Add(listener);
+            var client = new HttpClient();
+            Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    var call = await listener.GetContextAsync();
+                    _ = Task.Run(async () =>
+                    {
+                        int delay = rule(Uri.UnescapeDataString(call.Request.RawUrl));
+                        if (delay < 0) call.Response.StatusCode = 500;
+                        else
+                        {
+                            await Task.Delay(delay);
+                            var request = new HttpRequestMessage(new HttpMethod(call.Request.HttpMethod), Server.TrimEnd('/') + call.Request.RawUrl);
+                            if (call.Request.HasEntityBody)
+                            {
+                                request.Content = new StreamContent(call.Request.InputStream);
+                                request.Content.Headers.TryAddWithoutValidation("Content-Type", call.Request.ContentType);
+                            }
+                            var response = await client.SendAsync(request);
+                            call.Response.StatusCode = (int)response.StatusCode;
+                            call.Response.ContentType = response.Content.Headers.ContentType?.ToString();
+                            await response.Content.CopyToAsync(call.Response.OutputStream);
+                        }
+                        call.Response.Close();
+                    });
+                }
+            });
+            return line;
         }
 
         /// <summary>What the server stand-in logged so far, one line a call.</summary>
@@ -102,6 +151,7 @@ namespace Abfallkalender.Tests
         public void Dispose()
         {
             if (!backend.HasExited) backend.Kill();
+            lines.ForEach(line => line.Close());
         }
     }
 

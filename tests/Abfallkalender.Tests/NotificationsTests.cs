@@ -41,6 +41,18 @@ namespace Abfallkalender.Tests
         }
 
         [Fact]
+        public void AWasteTypeLoadThatFailedIsAskedAgainOnTheNextVisit()
+        {
+            int calls = 0;
+            string failingOnce = app.Line(call => call.Contains("GetAllWasteTypesFromLocation") && Interlocked.Increment(ref calls) == 1 ? -1 : 0);
+            string screen = app.Run(AppRun.NewPhone(), new System.Collections.Generic.Dictionary<string, string> { ["ABFALLKALENDER_SERVER"] = failingOnce },
+                Address("bahn", "Bahnhofstraße", "4").Concat(new[] { "go Erinnerungen", "go Start", "go Erinnerungen" }).ToArray());
+
+            Assert.DoesNotContain("Label \"Papier\"", After(screen.Substring(0, screen.LastIndexOf("> go Start")), "go Erinnerungen"));
+            Assert.Contains("Label \"Papier\"", After(screen, "go Erinnerungen"));
+        }
+
+        [Fact]
         public void AfterASecondAddressThePagesPickOneAndErinnerungenRegistersTheShownAddress()
         {
             string phone = AppRun.NewPhone();

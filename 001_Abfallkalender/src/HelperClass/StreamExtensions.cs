@@ -14,7 +14,14 @@ namespace Abfallkalender.HelperClass
         {
             byte[] bytes = new byte[stream.Length];
             stream.Seek(0, SeekOrigin.Begin);
-            stream.Read(bytes, 0, (int)stream.Length);
+            // Read may return fewer bytes than asked for, so it is called until the buffer is full.
+            int read = 0;
+            while (read < bytes.Length)
+            {
+                int got = stream.Read(bytes, read, bytes.Length - read);
+                if (got == 0) break;
+                read += got;
+            }
             string base64 = Convert.ToBase64String(bytes);
 
             return base64;

@@ -89,7 +89,7 @@ namespace Abfallkalender.Services
         {
             // Returns the first row that matches the five address fields, or null if none does. If
             // there are duplicates, the row is written back once after the matching rows are
-            // deleted.
+            // deleted, and the written-back row is returned.
             var result = await Database.Table<LocalAddress>().Where(s => s.Street == LA.Street && s.HouseNumber == LA.HouseNumber && s.HouseNumberExtra ==LA.HouseNumberExtra && s.HouseNumberEnd == LA.HouseNumberEnd && s.HouseNumberExtraEnd == LA.HouseNumberExtraEnd).ToListAsync();
             if (result == null)
             {
@@ -118,22 +118,23 @@ namespace Abfallkalender.Services
                             if (result2.Count > 0)
                             {
                                 var Addr = result2.FirstOrDefault();
-                                // Not awaited. The delete may run after the insert below.
-                                DeleteAddress(LA);
+                                await DeleteAddress(LA);
                                 await Database.InsertAsync(Addr);
+                                return Addr;
                             }
                             else
                             {
                                 var Addr = result.FirstOrDefault();
-                                DeleteAddress(LA);
+                                await DeleteAddress(LA);
                                 await Database.InsertAsync(Addr);
+                                return Addr;
                             }
 
                         }
                     }
                 }
             }
-            // Returns the first row of the first query, not the row that was written back.
+            // A row that was written back is returned above, with the new Id the insert gave it.
             return result.FirstOrDefault();
 
         }

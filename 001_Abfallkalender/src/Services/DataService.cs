@@ -389,7 +389,7 @@ namespace Abfallkalender.Services
 
 
         //write new local address in memory and secured memory
-        public async void WriteNewDefaultAddress(LocalAddressMvvm myNewAddress, bool AddMeInMylistIfNotExist, bool OnlySetNewDefaultAddress)
+        public async Task WriteNewDefaultAddress(LocalAddressMvvm myNewAddress, bool AddMeInMylistIfNotExist, bool OnlySetNewDefaultAddress)
         {
             // The ALL entry is never written as the default address.
             if (myNewAddress.Street == AllStringName)
@@ -422,9 +422,7 @@ namespace Abfallkalender.Services
                 await SecureStorage.SetAsync("HouseNumber", "");
                 await SecureStorage.SetAsync("HouseNumberExtra", "");
                 await SecureStorage.SetAsync("HouseNumberEnd", "");
-                // The other four keys are set to "", but this one writes the incoming value, which
-                // can also be null.
-                await SecureStorage.SetAsync("HouseNumberExtraEnd", myNewAddress.HouseNumberExtraEnd);
+                await SecureStorage.SetAsync("HouseNumberExtraEnd", "");
             }
 
             // With OnlySetNewDefaultAddress true, the picker source list is left alone.
@@ -724,9 +722,9 @@ namespace Abfallkalender.Services
                             //this is the case for one address stored
                             IsMultiAddress = false;
 
-                            // Not awaited. With AddMeInMylistIfNotExist false, it clears
-                            // MyLocations and puts back only this address.
-                            WriteNewDefaultAddress(new LocalAddressMvvm
+                            // With AddMeInMylistIfNotExist false, it clears MyLocations and puts
+                            // back only this address.
+                            await WriteNewDefaultAddress(new LocalAddressMvvm
                             {
                                 Street = myStreet, HouseNumber = myHouseNumber, HouseNumberExtra = myHouseNumberStartExtra,
                                 HouseNumberEnd = myHouseNumberEnd, HouseNumberExtraEnd = myHouseNumberExtraEnd, Name = ""
@@ -741,7 +739,7 @@ namespace Abfallkalender.Services
                         //this is the case for one address stored
                         IsMultiAddress = false;
 
-                        WriteNewDefaultAddress(new LocalAddressMvvm
+                        await WriteNewDefaultAddress(new LocalAddressMvvm
                         {
                             Street = myStreet, HouseNumber = myHouseNumber, HouseNumberExtra = myHouseNumberStartExtra,
                             HouseNumberEnd = myHouseNumberEnd, HouseNumberExtraEnd = myHouseNumberExtraEnd, Name = ""
@@ -755,7 +753,7 @@ namespace Abfallkalender.Services
                 {
                     IsMultiAddress = false;
 
-                    WriteNewDefaultAddress(new LocalAddressMvvm
+                    await WriteNewDefaultAddress(new LocalAddressMvvm
                     {
                         Street = myStreet, HouseNumber = myHouseNumber, HouseNumberExtra = myHouseNumberStartExtra,
                         HouseNumberEnd = myHouseNumberEnd, HouseNumberExtraEnd = myHouseNumberExtraEnd, Name = ""
@@ -766,7 +764,7 @@ namespace Abfallkalender.Services
             else
             {
                 //for handling old not updated version < 3.0.0
-                WriteNewDefaultAddress(new LocalAddressMvvm
+                await WriteNewDefaultAddress(new LocalAddressMvvm
                 {
                     Street = myStreet, HouseNumber = myHouseNumber, HouseNumberExtra = myHouseNumberStartExtra,
                     HouseNumberEnd = myHouseNumberEnd, HouseNumberExtraEnd = myHouseNumberExtraEnd, Name = ""

@@ -143,14 +143,14 @@ namespace Abfallkalender.Services
         }
 
         /// <summary>
-        /// The street name goes into the query string exactly as given, with no encoding applied
-        /// here.
+        /// The street name goes into the query string escaped, so characters such as '&' stay part
+        /// of it.
         /// </summary>
         public async Task<IEnumerable<HouseNumbers>> GetHouseNumbersByStreetNameAsync(string streetName, CancellationTokenSource tokenSource)
         {
             IEnumerable<HouseNumbers> model;
             RestService service = new RestService();
-            var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetHouseNumbersByStreetName?streetName=" + streetName);
+            var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetHouseNumbersByStreetName?streetName=" + Uri.EscapeDataString(streetName));
             try
             {
                 model = await service.CreateClient(uri, 40, 956000).Get<IEnumerable<HouseNumbers>>();
@@ -238,13 +238,12 @@ namespace Abfallkalender.Services
         {
             RestService service = new RestService();
             // A null extra becomes an empty string, so the query always carries
-            // houseNumberStartExtra with an empty value. String concatenation would give the same
-            // text for null.
+            // houseNumberStartExtra with an empty value, and escaping it does not throw.
             if (houseNumberExtra == null)
             {
                 houseNumberExtra = "";
             }
-            var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetEmptyingsByStreetNameAndNumber?streetName=" + streetName + "&houseNumberStart=" + houseNumberStart + "&houseNumberStartExtra=" + houseNumberExtra + "&houseNumberEnd=" + houseNumberEnd + "&houseNumberEndExtra=" + houseNumberEndExtra);
+            var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetEmptyingsByStreetNameAndNumber?streetName=" + Uri.EscapeDataString(streetName) + "&houseNumberStart=" + houseNumberStart + "&houseNumberStartExtra=" + Uri.EscapeDataString(houseNumberExtra) + "&houseNumberEnd=" + houseNumberEnd + "&houseNumberEndExtra=" + houseNumberEndExtra);
             try
             {
                 return await service.CreateClient(uri, 40, 956000).Get<List<Appointment>>();
@@ -289,7 +288,7 @@ namespace Abfallkalender.Services
             {
                 houseNumberExtra = "";
             }
-            var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetEmptyingsByStreetNameAndNumber?streetName=" + streetName + "&houseNumberStart=" + houseNumberStart + "&houseNumberStartExtra=" + houseNumberExtra + "&houseNumberEnd=&houseNumberEndExtra=");
+            var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetEmptyingsByStreetNameAndNumber?streetName=" + Uri.EscapeDataString(streetName) + "&houseNumberStart=" + houseNumberStart + "&houseNumberStartExtra=" + Uri.EscapeDataString(houseNumberExtra) + "&houseNumberEnd=&houseNumberEndExtra=");
             try
             {
                 var dataReturn = await service.CreateClient(uri, 40, 956000).Get<object>();
@@ -305,9 +304,9 @@ namespace Abfallkalender.Services
                     //this is one item
                     JToken wasteAbcType = property.Value.FirstOrDefault();
 
-                    // If a property value has no children, FirstOrDefault gives null. The call on
-                    // it then throws, and the catch makes the whole result null, discarding
-                    // appointments already collected.
+                    // A property value with no children gives null and is skipped, so the
+                    // appointments already collected are kept.
+                    if (wasteAbcType == null) continue;
                     Appointment index = wasteAbcType.ToObject<Appointment>();
                     // This second deserialization produces a value that is never added to the
                     // result.
@@ -356,7 +355,7 @@ namespace Abfallkalender.Services
             }
             IEnumerable<NextAppointment> model;
 
-            var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetNextEmptyingsFromLocation?streetName=" + streetName + "&houseNumberStart=" + houseNumberStart + "&houseNumberStartExtra=" + houseNumberExtra + "&houseNumberEnd=" + houseNumberEnd + "&houseNumberEndExtra=" + houseNumberEndExtra);
+            var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetNextEmptyingsFromLocation?streetName=" + Uri.EscapeDataString(streetName) + "&houseNumberStart=" + houseNumberStart + "&houseNumberStartExtra=" + Uri.EscapeDataString(houseNumberExtra) + "&houseNumberEnd=" + houseNumberEnd + "&houseNumberEndExtra=" + houseNumberEndExtra);
             try
             {
                 model = await service.CreateClient(uri, 40, 956000).Get<IEnumerable<NextAppointment>>();
@@ -541,7 +540,7 @@ namespace Abfallkalender.Services
             }
             List<WasteType> model;
 
-            var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetAllWasteTypesFromLocation?streetName=" + streetName + "&houseNumberStart=" + houseNumberStart + "&houseNumberStartExtra=" + houseNumberExtra + "&houseNumberEnd=" + houseNumberEnd + "&houseNumberEndExtra=" + houseNumberEndExtra);
+            var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetAllWasteTypesFromLocation?streetName=" + Uri.EscapeDataString(streetName) + "&houseNumberStart=" + houseNumberStart + "&houseNumberStartExtra=" + Uri.EscapeDataString(houseNumberExtra) + "&houseNumberEnd=" + houseNumberEnd + "&houseNumberEndExtra=" + houseNumberEndExtra);
             try
             {
                 model = await service.CreateClient(uri, 40, 956000).Get<List<WasteType>>();
@@ -1228,14 +1227,14 @@ namespace Abfallkalender.Services
         }
 
         /// <summary>
-        /// Sends a test push for the given token, message and app id, all placed raw in the query
-        /// string.
+        /// Sends a test push for the given token, message and app id in the query string; the
+        /// message is escaped.
         /// </summary>
         public async Task<bool> TestSendNotificationsync(string DeviceToken, string Message, string AppId, CancellationTokenSource tokenSource)
         {
             bool result = false;
             RestService service = new RestService();
-            var uri = new System.Uri(BackendUrlCBM + UrlRootCBM + "/Main/SendOneTESTNotificationsMultiAddresses?DeviceToken=" + DeviceToken + "&Message=" + Message + "&AppId=" + AppId);
+            var uri = new System.Uri(BackendUrlCBM + UrlRootCBM + "/Main/SendOneTESTNotificationsMultiAddresses?DeviceToken=" + DeviceToken + "&Message=" + Uri.EscapeDataString(Message) + "&AppId=" + AppId);
             try
             {
                 if (!tokenSource.IsCancellationRequested)

@@ -41,7 +41,7 @@ namespace Abfallkalender.ViewModels
 
             CrossFirebasePushNotification.Current.OnNotificationReceived += Current_OnNotificationReceived;
 
-            if (App.DataService.SettingsRepository.AppVersion.Length > 5)
+            if (AppVersion.Length > 5)
             {
                 IsTestVersion = true;
             }

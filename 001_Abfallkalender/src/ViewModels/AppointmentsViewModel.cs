@@ -458,6 +458,9 @@ namespace Abfallkalender.ViewModels
             {
                 if (LastStringSelectionServerLoaded == (LastSeletectAddress.Street + LastSeletectAddress.HouseNumber + LastSeletectAddress.HouseNumberExtra + LastSeletectAddress.HouseNumberEnd + LastSeletectAddress.HouseNumberExtraEnd))
                 {
+                    // The replacement of a deleted address set this before calling; no load follows
+                    // to clear it.
+                    IsLoadingAddress = false;
                     return;//Verhinderung Listendoppelung
                 }
             }
@@ -466,6 +469,7 @@ namespace Abfallkalender.ViewModels
                 //Normal LastOption !=-1 !
                 if (LastStringSelectionServerLoaded == (App.DataService.Street + App.DataService.HouseNumber + App.DataService.HouseNumberExtra + App.DataService.HouseNumberEnd + App.DataService.HouseNumberExtraEnd))
                 {
+                    IsLoadingAddress = false;
                     return;//Verhinderung Listendoppelung
                 }
             }
@@ -501,10 +505,12 @@ namespace Abfallkalender.ViewModels
                     }
 
 
-                    // A null result leaves the list as it is.
+                    // A null result leaves the list as it is; the key is cleared so that choosing
+                    // the address again asks the server again.
                     if (items == null)
                     {
                         //mach nix
+                        LastStringSelectionServerLoaded = "";
                         IsBusy = false;
                         return;
                     }
@@ -512,11 +518,11 @@ namespace Abfallkalender.ViewModels
                     // Ids restart at 1 on each call, so in multi mode items from different
                     // addresses share Id values.
                     int Ids = 0;
-                    // Declared outside the loop: an item whose name matches none of the keywords
-                    // keeps the previous item's bin type and colour.
-                    string PreNameTyp = "";
                     foreach (var item in items)
                     {
+                        // An item whose name matches none of the keywords gets the light-gray
+                        // colour below.
+                        string PreNameTyp = "";
                         Ids++;
                         item.Id = Ids;
                         item.IsCurrentMonth = true;
@@ -596,6 +602,7 @@ namespace Abfallkalender.ViewModels
                 }
                 catch (Exception )
                 {
+                    LastStringSelectionServerLoaded = "";
                     IsBusy = false;
                 }
                 finally

@@ -415,8 +415,8 @@ namespace Abfallkalender.ViewModels
                     List<WasteType> list;
                     if (IsMultiAddress == true)
                     {
-                        // The cache key is set before the request, so a failed request still
-                        // counts as loaded for this address until the key changes.
+                        // The cache key is set before the request, so a second call meanwhile
+                        // returns early; a failed request clears it in the catch below.
                         LastStringSelectionServerLoaded = (LastSeletectAddress.Street + LastSeletectAddress.HouseNumber + LastSeletectAddress.HouseNumberExtra + LastSeletectAddress.HouseNumberEnd + LastSeletectAddress.HouseNumberExtraEnd).ToString();
                         list = await WebServices.Instance.GetAllWasteTypesFromLocationAsync(LastSeletectAddress.Street,
                                                                                    LastSeletectAddress.HouseNumber,
@@ -537,6 +537,8 @@ namespace Abfallkalender.ViewModels
                 }
                 catch (Exception)
                 {
+                    // A failed load counts as not loaded, so the next display asks again.
+                    LastStringSelectionServerLoaded = "";
                 }
                 finally
                 {

@@ -411,8 +411,8 @@ namespace Abfallkalender.ViewModels
         private BaseAddress LastSeletectAddress;
         private string LastStringSelectionServerLoaded;
         /// <summary>
-        /// Loads every saved location one after another into Items; only the last call sorts the
-        /// merged list by date.
+        /// Loads every saved location one after another into Items; each call sorts the merged
+        /// list by date.
         /// </summary>
         private async void LoadAllAddresses()
         {
@@ -431,7 +431,7 @@ namespace Abfallkalender.ViewModels
                     // the final, sorted batch is added.
                     IsBusy = false; // letze Richtige Location des Combobox oder wenn es nur eine gibt ist diese auch als letze def.
                     // The 250 ms pause spaces the calls out; the calls are async void and not
-                    // awaited, so their results can still arrive out of order.
+                    // awaited, so their results can still arrive out of order, and each one sorts.
                     await Task.Delay(250);
                     LoadNextAppointment(item, true);
                 }
@@ -528,6 +528,8 @@ namespace Abfallkalender.ViewModels
                     // stays on screen.
                     if (MyList == null)
                     {
+                        // Cleared so that choosing the address again asks the server again.
+                        LastStringSelectionServerLoaded = "";
                         IsBusy = false;
                         return;
                     }
@@ -579,21 +581,21 @@ namespace Abfallkalender.ViewModels
                     }
                     if (LocalAddress != null)
                     {
+                        // Every part sorts the merged list, because the parts' replies can arrive
+                        // in any order and each appends to the same Items collection.
+                        ObservableCollection<NextAppointment> MySortedList = new ObservableCollection<NextAppointment>(Items.OrderBy(x => x.ExecutionDate));
+                        Items.Clear();
+                        foreach (NextAppointment item in MySortedList)
+                        {
+                            Items.Add(item);
+                        }
                         if (IslastLoad)
                         {
-                            // The sort happens only after the last address, because earlier calls
-                            // keep appending to the same Items collection.
-                            ObservableCollection<NextAppointment> MySortedList = new ObservableCollection<NextAppointment>(Items.OrderBy(x => x.ExecutionDate));
-                            Items.Clear();
-                            foreach (NextAppointment item in MySortedList)
-                            {
-                                Items.Add(item);
-                            }
                             // Reset after the "all" load so a following single-address selection
                             // is not taken for a repeat.
                             LastStringSelectionServerLoaded = "";
+                            IsBusy = false;
                         }
-                        IsBusy = false;
                     }
                     // The token is pushed only once per session, after the first load has
                     // finished, when there are dates and when a previous token exists to replace.
@@ -628,6 +630,7 @@ namespace Abfallkalender.ViewModels
                 }
                 catch (Exception)
                 {
+                    LastStringSelectionServerLoaded = "";
                     IsBusy = false;
                     return; // Here we can display that server is not available.
                 }
@@ -662,12 +665,12 @@ namespace Abfallkalender.ViewModels
         }
 
         /// <summary>
-        /// Adds the appointment to the first calendar on the device. It is an all-day event; the
+        /// Adds the appointment to the first calendar on the device that takes new events. It is an all-day event; the
         /// hours from 8 to 10 only give the start and end values.
         /// </summary>
         private async void ExportCalendar(object obj)
         {
-            var calendar = (await CrossCalendars.Current.GetCalendarsAsync()).FirstOrDefault();
+            var calendar = (await CrossCalendars.Current.GetCalendarsAsync()).FirstOrDefault(c => c.CanEditEvents);
             if (calendar == null)
             {
                 await _messageService.ShowAsync("Export fehlgeschlagen, kein Kalender auf dem Gerät gefunden.");

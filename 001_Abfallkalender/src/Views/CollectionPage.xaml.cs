@@ -354,7 +354,8 @@ namespace Abfallkalender.Views
             }
             catch (Exception ex)
             {
-
+                // A download that failed left nothing cached, so the next call fetches again.
+                PointObjectsLoaded = PointObjects.Count > 0;
             }
 
 

@@ -11,6 +11,7 @@ namespace Plugin.Calendars.Abstractions
     public class Calendar
     {
         public string Name { get; set; }
+        public bool CanEditEvents { get; set; }
     }
 
     public class CalendarEvent
@@ -39,7 +40,7 @@ namespace Plugin.Calendars
     class DeviceCalendars : ICalendars
     {
         static readonly object gate = new object();
-        readonly Calendar calendar = new Calendar { Name = "Kalender" };
+        readonly Calendar calendar = new Calendar { Name = "Kalender", CanEditEvents = true };
 
         public Task<IList<Calendar>> GetCalendarsAsync() => Task.FromResult<IList<Calendar>>(new List<Calendar> { calendar });
 
