@@ -665,8 +665,8 @@ namespace Abfallkalender.ViewModels
         }
 
         /// <summary>
-        /// Adds the appointment to the first calendar on the device that takes new events. It is an all-day event; the
-        /// hours from 8 to 10 only give the start and end values.
+        /// Adds the appointment to the first calendar on the device that takes new events. It is an
+        /// all-day event; the hours from 8 to 10 only give the start and end values.
         /// </summary>
         private async void ExportCalendar(object obj)
         {
