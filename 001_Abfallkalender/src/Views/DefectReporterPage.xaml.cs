@@ -50,12 +50,19 @@ namespace Abfallkalender.Views
         }
 
         /// <summary>
-        /// The returned task is neither awaited nor observed, so a failure to open the browser goes
-        /// unreported and construction does not wait for it.
+        /// Opens the defect reporter in the browser; construction does not wait for it, and a failure
+        /// to open it is shown in an alert.
         /// </summary>
         public async void laodLink()
         {
-            Launcher.OpenAsync("https://www.townhall.example/maengelmelder");
+            try
+            {
+                await Launcher.OpenAsync("https://www.townhall.example/maengelmelder");
+            }
+            catch (System.Exception ex)
+            {
+                await DisplayAlert("Alert", ex.Message, "Ok");
+            }
         }
 
 
