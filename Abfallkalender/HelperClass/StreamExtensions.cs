@@ -22,9 +22,7 @@ namespace Abfallkalender.HelperClass
                 if (got == 0) break;
                 read += got;
             }
-            string base64 = Convert.ToBase64String(bytes);
-
-            return base64;
+            return Convert.ToBase64String(bytes);
         }
     }
 }

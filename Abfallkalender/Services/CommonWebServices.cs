@@ -12,7 +12,7 @@ namespace Abfallkalender.Services
         /// <summary>
         /// Caps a buffered response at 956000 bytes. A larger body makes the read fail.
         /// </summary>
-        const long MaxResponseContentBuffer = 956000;
+        protected const long MaxResponseContentBuffer = 956000;
         protected const string MimeTypeJson = "application/json";
  
         public CommonWebServices(string serverEndpoint)

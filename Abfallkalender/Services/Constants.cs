@@ -28,8 +28,7 @@ public static class Constants
             // The database file lives in the app's local data folder. Every read of this property
             // builds the same path.
             var basePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            var roamingPath = Path.Combine(basePath, DatabaseFilename);
-            return roamingPath;
+            return Path.Combine(basePath, DatabaseFilename);
         }
     }
 }

@@ -36,7 +36,7 @@ namespace Abfallkalender.Services
 
         public async Task<CurrentWasteAbcTypeViewModel> GetItemAsync(int id)
         {
-            return await WebServices.Instance.GetAllABCTypeIdAsync(id, ConnectionTester.Instance.tokenSource);
+            return await WebServices.Instance.GetABCTypeByIdAsync(id, ConnectionTester.Instance.tokenSource);
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace Abfallkalender.Services
             {
 
                 var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetAllStreets");
-                var response = await service.CreateClient(uri, 40, 956000).Get<object>();
+                var response = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<object>();
 
             }
             catch (TimeoutException ex)
@@ -104,7 +104,7 @@ namespace Abfallkalender.Services
             var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetAllStreets");
             try
             {
-                model = await service.CreateClient(uri, 40, 956000).Get<IEnumerable<AddressName>>();
+                model = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<IEnumerable<AddressName>>();
 
                 if (model == null)
                 {
@@ -153,7 +153,7 @@ namespace Abfallkalender.Services
             var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetHouseNumbersByStreetName?streetName=" + Uri.EscapeDataString(streetName));
             try
             {
-                model = await service.CreateClient(uri, 40, 956000).Get<IEnumerable<HouseNumbers>>();
+                model = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<IEnumerable<HouseNumbers>>();
 
                 if (model == null)
                 {
@@ -199,7 +199,7 @@ namespace Abfallkalender.Services
             var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetAllWasteTypes");
             try
             {
-                model = await service.CreateClient(uri, 40, 956000).Get<List<WasteType>>();
+                model = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<List<WasteType>>();
 
             }
             catch (TimeoutException)
@@ -246,7 +246,7 @@ namespace Abfallkalender.Services
             var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetEmptyingsByStreetNameAndNumber?streetName=" + Uri.EscapeDataString(streetName) + "&houseNumberStart=" + houseNumberStart + "&houseNumberStartExtra=" + Uri.EscapeDataString(houseNumberExtra) + "&houseNumberEnd=" + houseNumberEnd + "&houseNumberEndExtra=" + houseNumberEndExtra);
             try
             {
-                return await service.CreateClient(uri, 40, 956000).Get<List<Appointment>>();
+                return await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<List<Appointment>>();
             }
             catch (TimeoutException)
             {
@@ -291,7 +291,7 @@ namespace Abfallkalender.Services
             var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetEmptyingsByStreetNameAndNumber?streetName=" + Uri.EscapeDataString(streetName) + "&houseNumberStart=" + houseNumberStart + "&houseNumberStartExtra=" + Uri.EscapeDataString(houseNumberExtra) + "&houseNumberEnd=&houseNumberEndExtra=");
             try
             {
-                var dataReturn = await service.CreateClient(uri, 40, 956000).Get<object>();
+                var dataReturn = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<object>();
 
 
                 JObject json = (JObject)JsonConvert.DeserializeObject(dataReturn.ToString());
@@ -302,17 +302,14 @@ namespace Abfallkalender.Services
                 foreach (var property in json)
                 {
                     //this is one item
-                    JToken wasteAbcType = property.Value.FirstOrDefault();
+                    JToken appointmentToken = property.Value.FirstOrDefault();
 
                     // A property value with no children gives null and is skipped, so the
                     // appointments already collected are kept.
-                    if (wasteAbcType == null) continue;
-                    Appointment index = wasteAbcType.ToObject<Appointment>();
-                    // This second deserialization produces a value that is never added to the
-                    // result.
-                    var now = JsonConvert.DeserializeObject<Appointment>(wasteAbcType.ToString());
+                    if (appointmentToken == null) continue;
+                    Appointment appointment = appointmentToken.ToObject<Appointment>();
 
-                    result.Add(index);
+                    result.Add(appointment);
 
                 }
 
@@ -358,7 +355,7 @@ namespace Abfallkalender.Services
             var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetNextEmptyingsFromLocation?streetName=" + Uri.EscapeDataString(streetName) + "&houseNumberStart=" + houseNumberStart + "&houseNumberStartExtra=" + Uri.EscapeDataString(houseNumberExtra) + "&houseNumberEnd=" + houseNumberEnd + "&houseNumberEndExtra=" + houseNumberEndExtra);
             try
             {
-                model = await service.CreateClient(uri, 40, 956000).Get<IEnumerable<NextAppointment>>();
+                model = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<IEnumerable<NextAppointment>>();
                 if (model == null)
                 {
                     model = null;
@@ -402,7 +399,7 @@ namespace Abfallkalender.Services
             var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetAllPointObjectTypes");
             try
             {
-                model = await service.CreateClient(uri, 40, 956000).Get<IEnumerable<ObjectType>>();
+                model = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<IEnumerable<ObjectType>>();
 
                 if (model == null)
                 {
@@ -445,7 +442,7 @@ namespace Abfallkalender.Services
             var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetAllPointObjects");
             try
             {
-                model = await service.CreateClient(uri, 40, 956000).Get<IEnumerable<PointObject>>();
+                model = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<IEnumerable<PointObject>>();
 
                 if (model == null)
                 {
@@ -491,7 +488,7 @@ namespace Abfallkalender.Services
             var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetAllCrmTicketIssues");
             try
             {
-                model = await service.CreateClient(uri, 40, 956000).Get<IEnumerable<TicketIssue>>();
+                model = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<IEnumerable<TicketIssue>>();
 
                 if (model == null)
                 {
@@ -543,7 +540,7 @@ namespace Abfallkalender.Services
             var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetAllWasteTypesFromLocation?streetName=" + Uri.EscapeDataString(streetName) + "&houseNumberStart=" + houseNumberStart + "&houseNumberStartExtra=" + Uri.EscapeDataString(houseNumberExtra) + "&houseNumberEnd=" + houseNumberEnd + "&houseNumberEndExtra=" + houseNumberEndExtra);
             try
             {
-                model = await service.CreateClient(uri, 40, 956000).Get<List<WasteType>>();
+                model = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<List<WasteType>>();
                 if (model == null)
                 {
                     model = null;
@@ -588,7 +585,7 @@ namespace Abfallkalender.Services
             var uri = new System.Uri(ServerEndpoint + UrlRoot + "/Webservice/GetAllWasteAbcTypes");
             try
             {
-                model = await service.CreateClient(uri, 40, 956000).Get<IEnumerable<Item>>();
+                model = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<IEnumerable<Item>>();
 
                 if (model == null)
                 {
@@ -627,14 +624,14 @@ namespace Abfallkalender.Services
         /// Builds the URL with string.Format. The final empty argument adds nothing, so the id ends
         /// the query. For example, an id of 12 ends the URL with "wasteAbcTypeId=12".
         /// </summary>
-        public async Task<CurrentWasteAbcTypeViewModel> GetAllABCTypeIdAsync(int ID, CancellationTokenSource tokenSource)
+        public async Task<CurrentWasteAbcTypeViewModel> GetABCTypeByIdAsync(int ID, CancellationTokenSource tokenSource)
         {
             RestService service = new RestService();
             CurrentWasteAbcTypeViewModel model;
             var uri = new System.Uri(string.Format("{0}{1}{2}{3}{4}", ServerEndpoint, UrlRoot, "/Webservice/GetWasteAbcTypeById?wasteAbcTypeId=", ID, ""));
             try
             {
-                model = await service.CreateClient(uri, 40, 956000).Get<CurrentWasteAbcTypeViewModel>();
+                model = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<CurrentWasteAbcTypeViewModel>();
 
                 if (model == null)
                 {
@@ -684,7 +681,7 @@ namespace Abfallkalender.Services
                 // Cancel on an already cancelled source has no further effect.
                 if (!tokenSource.IsCancellationRequested)
                 {
-                    result = await service.CreateClient(uri, 40, 956000).Post<bool>(model);
+                    result = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Post<bool>(model);
                 }
                 else
                 {
@@ -734,7 +731,7 @@ namespace Abfallkalender.Services
             {
                 if (!tokenSource.IsCancellationRequested)
                 {
-                    result = await service.CreateClient(uri, 40, 956000).Post<Guid?>(model);
+                    result = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Post<Guid?>(model);
                 }
                 else
                 {
@@ -783,7 +780,7 @@ namespace Abfallkalender.Services
             {
                 if (!tokenSource.IsCancellationRequested)
                 {
-                    result = await service.CreateClient(uri, 40, 956000).Post<Guid?>(model);
+                    result = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Post<Guid?>(model);
                 }
                 else
                 {
@@ -835,7 +832,7 @@ namespace Abfallkalender.Services
             {
                 if (!tokenSource.IsCancellationRequested)
                 {
-                    result = await service.CreateClient(uri, 40, 956000).Post<bool>(model);
+                    result = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Post<bool>(model);
                 }
                 else
                 {
@@ -884,7 +881,7 @@ namespace Abfallkalender.Services
             {
                 if (!tokenSource.IsCancellationRequested)
                 {
-                    result = await service.CreateClient(uri, 40, 956000).Post<bool>(model);
+                    result = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Post<bool>(model);
                 }
                 else
                 {
@@ -933,7 +930,7 @@ namespace Abfallkalender.Services
             {
                 if (!tokenSource.IsCancellationRequested)
                 {
-                    result = await service.CreateClient(uri, 40, 956000).Post<bool>(model);
+                    result = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Post<bool>(model);
                 }
                 else
                 {
@@ -984,7 +981,7 @@ namespace Abfallkalender.Services
             {
                 if (!tokenSource.IsCancellationRequested)
                 {
-                    result = await service.CreateClient(uri, 40, 956000).Get<GenericDeviceToken>();
+                    result = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<GenericDeviceToken>();
 
                 }
                 else
@@ -1036,7 +1033,7 @@ namespace Abfallkalender.Services
             {
                 if (!tokenSource.IsCancellationRequested)
                 {
-                    result = await service.CreateClient(uri, 40, 956000).Get<bool>();
+                    result = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<bool>();
 
                 }
                 else
@@ -1088,7 +1085,7 @@ namespace Abfallkalender.Services
             {
                 if (!tokenSource.IsCancellationRequested)
                 {
-                    result = await service.CreateClient(uri, 40, 956000).Post<bool>(model);
+                    result = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Post<bool>(model);
 
                 }
                 else
@@ -1140,7 +1137,7 @@ namespace Abfallkalender.Services
             {
                 if (!tokenSource.IsCancellationRequested)
                 {
-                    result = await service.CreateClient(uri, 40, 956000).Get<bool>();
+                    result = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<bool>();
 
                 }
                 else
@@ -1190,7 +1187,7 @@ namespace Abfallkalender.Services
             {
                 if (!tokenSource.IsCancellationRequested)
                 {
-                    result = await service.CreateClient(uri, 40, 956000).Get<bool>();
+                    result = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<bool>();
                 }
                 else
                 {
@@ -1230,7 +1227,7 @@ namespace Abfallkalender.Services
         /// Sends a test push for the given token, message and app id in the query string; the
         /// message is escaped.
         /// </summary>
-        public async Task<bool> TestSendNotificationsync(string DeviceToken, string Message, string AppId, CancellationTokenSource tokenSource)
+        public async Task<bool> TestSendNotificationAsync(string DeviceToken, string Message, string AppId, CancellationTokenSource tokenSource)
         {
             bool result = false;
             RestService service = new RestService();
@@ -1239,7 +1236,7 @@ namespace Abfallkalender.Services
             {
                 if (!tokenSource.IsCancellationRequested)
                 {
-                    var dataContent = await service.CreateClient(uri, 40, 956000).Get<bool>();
+                    var dataContent = await service.CreateClient(uri, 40, MaxResponseContentBuffer).Get<bool>();
                     // Success here means only that the request completed. The boolean the server
                     // returned is ignored.
                     result = true;

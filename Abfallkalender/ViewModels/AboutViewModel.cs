@@ -75,7 +75,7 @@ namespace Abfallkalender.ViewModels
         public Command TestSendNotificationCommand { get; }
         private async void OnTestSendNotificationCommand(object obj)
         {
-            await WebServices.Instance.TestSendNotificationsync(App.DataService.MyToken, "Test", App.DataService.SettingsRepository.AppId, ConnectionTester.Instance.tokenSource);
+            await WebServices.Instance.TestSendNotificationAsync(App.DataService.MyToken, "Test", App.DataService.SettingsRepository.AppId, ConnectionTester.Instance.tokenSource);
         }
        
         /// <summary>

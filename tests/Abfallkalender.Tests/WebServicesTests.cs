@@ -55,7 +55,7 @@ namespace Abfallkalender.Tests
             Assert.All(points, p => Assert.Contains(types, t => t.ID == p.BmsPointObjectTypeId));
 
             var abc = (await WebServices.Instance.GetAllABCAsync(Token())).ToList();
-            var entry = await WebServices.Instance.GetAllABCTypeIdAsync(int.Parse(abc[0].ID), Token());
+            var entry = await WebServices.Instance.GetABCTypeByIdAsync(int.Parse(abc[0].ID), Token());
             Assert.Equal(abc[0].Name, entry.Name);
             Assert.NotEmpty(entry.WasteAbcDisposalViewModelList);
         }
@@ -70,7 +70,7 @@ namespace Abfallkalender.Tests
 
             Assert.True(await WebServices.Instance.UpdateDeviceTokenMultiAddressAsync(new UpdateDeviceTokenModel { OldDeviceToken = "old-token", NewDeviceToken = "new-token" }, Token()));
             Assert.Equal("new-token", (await WebServices.Instance.GetGenericDeviceTokenFromUniqueIdAsync(id.ToString(), Token())).DeviceToken);
-            Assert.True(await WebServices.Instance.TestSendNotificationsync("new-token", "Test", "OF", Token()));
+            Assert.True(await WebServices.Instance.TestSendNotificationAsync("new-token", "Test", "OF", Token()));
 
             Assert.True(await WebServices.Instance.DeleteTokenByUniqueUserIdAsync(id.ToString(), Token()));
             Assert.False(await WebServices.Instance.DeleteTokenByUniqueUserIdAsync(id.ToString(), Token()));
