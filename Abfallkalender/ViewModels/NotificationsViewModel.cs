@@ -370,7 +370,7 @@ namespace Abfallkalender.ViewModels
                 // In multi-address mode the cache key is the concatenated parts of
                 // LastSeletectAddress; an equal key means the waste types for this address are
                 // already loaded, so nothing is fetched again.
-                if (LastStringSelectionServerLoaded == (LastSeletectAddress.Street + LastSeletectAddress.HouseNumber + LastSeletectAddress.HouseNumberExtra + LastSeletectAddress.HouseNumberEnd + LastSeletectAddress.HouseNumberExtraEnd).ToString())
+                if (LastStringSelectionServerLoaded == LastSeletectAddress.Street + LastSeletectAddress.HouseNumber + LastSeletectAddress.HouseNumberExtra + LastSeletectAddress.HouseNumberEnd + LastSeletectAddress.HouseNumberExtraEnd)
                 {
                     return;
                 }
@@ -379,7 +379,7 @@ namespace Abfallkalender.ViewModels
             {
                 // In single-address mode the key is built from the global address in
                 // App.DataService instead.
-                if (LastStringSelectionServerLoaded == (App.DataService.Street + App.DataService.HouseNumber + App.DataService.HouseNumberExtra + App.DataService.HouseNumberEnd + App.DataService.HouseNumberExtraEnd).ToString())
+                if (LastStringSelectionServerLoaded == App.DataService.Street + App.DataService.HouseNumber + App.DataService.HouseNumberExtra + App.DataService.HouseNumberEnd + App.DataService.HouseNumberExtraEnd)
                 {
                     return;
                 }
@@ -417,7 +417,7 @@ namespace Abfallkalender.ViewModels
                     {
                         // The cache key is set before the request, so a second call meanwhile
                         // returns early; a failed request clears it in the catch below.
-                        LastStringSelectionServerLoaded = (LastSeletectAddress.Street + LastSeletectAddress.HouseNumber + LastSeletectAddress.HouseNumberExtra + LastSeletectAddress.HouseNumberEnd + LastSeletectAddress.HouseNumberExtraEnd).ToString();
+                        LastStringSelectionServerLoaded = LastSeletectAddress.Street + LastSeletectAddress.HouseNumber + LastSeletectAddress.HouseNumberExtra + LastSeletectAddress.HouseNumberEnd + LastSeletectAddress.HouseNumberExtraEnd;
                         list = await WebServices.Instance.GetAllWasteTypesFromLocationAsync(LastSeletectAddress.Street,
                                                                                    LastSeletectAddress.HouseNumber,
                                                                                    LastSeletectAddress.HouseNumberExtra,
@@ -427,7 +427,7 @@ namespace Abfallkalender.ViewModels
                     }
                     else
                     {
-                        LastStringSelectionServerLoaded = (App.DataService.Street + App.DataService.HouseNumber + App.DataService.HouseNumberExtra + App.DataService.HouseNumberEnd + App.DataService.HouseNumberExtraEnd).ToString();
+                        LastStringSelectionServerLoaded = App.DataService.Street + App.DataService.HouseNumber + App.DataService.HouseNumberExtra + App.DataService.HouseNumberEnd + App.DataService.HouseNumberExtraEnd;
                         list = await WebServices.Instance.GetAllWasteTypesFromLocationAsync(App.DataService.Street,
                                                                                    App.DataService.HouseNumber,
                                                                                    App.DataService.HouseNumberExtra,
@@ -524,8 +524,7 @@ namespace Abfallkalender.ViewModels
                                 {
                                     if (App.DataService.IsMultiAddress == false)
                                     {
-                                        string GuidNumber = App.DataService.GUID;
-                                        GenericDeviceToken OldTokenBaseOnGuid = await WebServices.Instance.GetGenericDeviceTokenFromUniqueIdAsync(GuidNumber, ConnectionTester.Instance.tokenSource);
+                                        GenericDeviceToken OldTokenBaseOnGuid = await WebServices.Instance.GetGenericDeviceTokenFromUniqueIdAsync(App.DataService.GUID, ConnectionTester.Instance.tokenSource);
                                         CompareTokens(OldTokenBaseOnGuid);
                                     }
 
@@ -566,8 +565,7 @@ namespace Abfallkalender.ViewModels
             {
                 if (oldTokenData.EnableNotification == true && oldTokenData.DeviceToken != App.DataService.MyToken)
                 {
-                    string GuidNumber = App.DataService.GUID;
-                    await WebServices.Instance.DeleteTokenByUniqueUserIdAsync(GuidNumber, ConnectionTester.Instance.tokenSource);
+                    await WebServices.Instance.DeleteTokenByUniqueUserIdAsync(App.DataService.GUID, ConnectionTester.Instance.tokenSource);
                     SaveCorrectionTokenData();
                 }
 
@@ -826,9 +824,8 @@ namespace Abfallkalender.ViewModels
                     .ToArray();
             if (App.DataService.SettingsRepository.AppId == "OF")
             {
-                string[] WasteTypesOF = WasteTypes.Select(x => x.Replace("Sack/ Tonne gelb", "DSD"))
+                model.WasteTypeNames = WasteTypes.Select(x => x.Replace("Sack/ Tonne gelb", "DSD"))
                         .ToArray();
-                model.WasteTypeNames = WasteTypesOF;
             }
             else
             {
@@ -894,9 +891,8 @@ namespace Abfallkalender.ViewModels
                     .ToArray();
             if (App.DataService.SettingsRepository.AppId == "OF")
             {
-                string[] WasteTypesOF = WasteTypes.Select(x => x.Replace("Sack/ Tonne gelb", "DSD"))
+                model.WasteTypeNames = WasteTypes.Select(x => x.Replace("Sack/ Tonne gelb", "DSD"))
                         .ToArray();
-                model.WasteTypeNames = WasteTypesOF;
             }
             else
             {
@@ -1090,18 +1086,18 @@ namespace Abfallkalender.ViewModels
 
                 if (myWasteHour != null && myWasteHour != "")
                 {
-                    string xHourNow = myWasteHour + ":00";
-                    if (xHourNow.Length == 4)
+                    string hourText = myWasteHour + ":00";
+                    if (hourText.Length == 4)
                     {
-                        xHourNow = "0" + xHourNow;
+                        hourText = "0" + hourText;
                     }
-                    string HourNow = HoursOfDay.Where(h => h == xHourNow).FirstOrDefault();
-                    if (HourNow != null)
+                    string hourItem = HoursOfDay.Where(h => h == hourText).FirstOrDefault();
+                    if (hourItem != null)
                     {
-                        SelectedHourItem = HourNow;
+                        SelectedHourItem = hourItem;
                         if (MyComboBoxHours != null)
                         {
-                            MyComboBoxHours.SelectedItem = HourNow;
+                            MyComboBoxHours.SelectedItem = hourItem;
                         }
 
                     }
@@ -1136,7 +1132,6 @@ namespace Abfallkalender.ViewModels
         {
             if (SelectedAddressItem == null)
             {
-                string ss = App.DataService.AcceptedShareData;
                 foreach (LocalAddressMvvm item in MyAddresses)
                 {
                     if (item.Street == App.DataService.Street &&
@@ -1182,18 +1177,18 @@ namespace Abfallkalender.ViewModels
 
                     if (myWasteHour != null && myWasteHour != "")
                     {
-                        string xHourNow = myWasteHour + ":00";
-                        if (xHourNow.Length == 4)
+                        string hourText = myWasteHour + ":00";
+                        if (hourText.Length == 4)
                         {
-                            xHourNow = "0" + xHourNow;
+                            hourText = "0" + hourText;
                         }
-                        string HourNow = HoursOfDay.Where(h => h == xHourNow).FirstOrDefault();
-                        if (HourNow != null)
+                        string hourItem = HoursOfDay.Where(h => h == hourText).FirstOrDefault();
+                        if (hourItem != null)
                         {
-                            SelectedHourItem = HourNow;
+                            SelectedHourItem = hourItem;
                             if (MyComboBoxHours != null)
                             {
-                                MyComboBoxHours.SelectedItem = HourNow;
+                                MyComboBoxHours.SelectedItem = hourItem;
                             }
 
                         }
