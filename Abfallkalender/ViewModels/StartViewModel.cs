@@ -123,7 +123,6 @@ namespace Abfallkalender.ViewModels
 
             //Here the case if The user close the App and Re Start the App so we keep the last
             //selected Address at least Street, later more
-            string Street = App.DataService.Street;
             // Seeds LastSeletectAddress from the persisted default, so a restart can reselect the
             // same address in the combobox by comparing all five address fields.
             LastSeletectAddress = new BaseAddress() { Street = App.DataService.Street, HouseNumber = App.DataService.HouseNumber, HouseNumberExtra = App.DataService.HouseNumberExtra, HouseNumberEnd = App.DataService.HouseNumberEnd, HouseNumberExtraEnd = App.DataService.HouseNumberExtraEnd };
@@ -620,8 +619,7 @@ namespace Abfallkalender.ViewModels
                             // device GUID decides whether the old registration is deleted.
                             if (App.DataService.GUID.Length > 0)
                             {
-                                string GUIDtoUse = App.DataService.GUID;
-                                GenericDeviceToken responseOldToken = await WebServices.Instance.GetGenericDeviceTokenFromUniqueIdAsync(GUIDtoUse, ConnectionTester.Instance.tokenSource);
+                                GenericDeviceToken responseOldToken = await WebServices.Instance.GetGenericDeviceTokenFromUniqueIdAsync(App.DataService.GUID, ConnectionTester.Instance.tokenSource);
 
                                 CompareTokens(responseOldToken);
                             }
@@ -658,8 +656,7 @@ namespace Abfallkalender.ViewModels
             {
                 if (oldTokenData.EnableNotification && oldTokenData.DeviceToken != App.DataService.MyToken)
                 {
-                    string GUIDtoUse = App.DataService.GUID;
-                    await WebServices.Instance.DeleteTokenByUniqueUserIdAsync(GUIDtoUse, ConnectionTester.Instance.tokenSource);
+                    await WebServices.Instance.DeleteTokenByUniqueUserIdAsync(App.DataService.GUID, ConnectionTester.Instance.tokenSource);
                 }
             }
         }

@@ -71,7 +71,7 @@ namespace Abfallkalender.Views
                 frame.Margin = new Thickness(0.0, 0.0, 1.0, 0.0);
                 // Shadows are on for Android and off for iOS; other platforms fall back to the
                 // default of bool, false.
-                frame.HasShadow = (bool)new OnPlatform<bool>
+                frame.HasShadow = new OnPlatform<bool>
                 {
                     iOS = false,
                     Android = true
