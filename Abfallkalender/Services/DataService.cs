@@ -548,8 +548,8 @@ namespace Abfallkalender.Services
         //fill picklist xMyAddresses
         public bool ConstructListAddress(string myStreet, string myHouseNumber, string myHouseNumberStartExtra, string myHouseNumberEnd, string myHouseNumberExtraEnd, ObservableCollection<LocalAddressMvvm> MyAddresses, bool ValideAddreseAlreadyExist, bool TryOptionALLAddresses)
         {
-            bool Myexist1 = false;
-            bool Myexist2 = false;
+            bool currentAddressListed = false;
+            bool givenAddressListed = false;
 
             if (MyAddresses == null)
             {
@@ -576,7 +576,7 @@ namespace Abfallkalender.Services
                 // Compares against the current default properties, not the parameters.
                 if (local.Street == Street && local.HouseNumber == HouseNumber && local.HouseNumberExtra == HouseNumberExtra && local.HouseNumberEnd == HouseNumberEnd && local.HouseNumberExtraEnd == HouseNumberExtraEnd)
                 {
-                    Myexist1 = true;
+                    currentAddressListed = true;
                 }
 
             }
@@ -588,13 +588,13 @@ namespace Abfallkalender.Services
                 {
                     if (local.Street == myStreet && local.HouseNumber == myHouseNumber && local.HouseNumberExtra == myHouseNumberStartExtra && local.HouseNumberEnd == myHouseNumberEnd && local.HouseNumberExtraEnd == myHouseNumberExtraEnd)
                     {
-                        Myexist2 = true;
+                        givenAddressListed = true;
                     }
 
                 }
 
                 // Throws if myStreet is null.
-                if (Myexist2 == false && myStreet.Length > 0)
+                if (givenAddressListed == false && myStreet.Length > 0)
                 {
                     MyAddresses.Add(new LocalAddressMvvm { Street = myStreet, HouseNumber = myHouseNumber, HouseNumberExtra = myHouseNumberStartExtra, HouseNumberEnd = myHouseNumberEnd, HouseNumberExtraEnd = myHouseNumberExtraEnd, Name = "" });
 
@@ -603,7 +603,7 @@ namespace Abfallkalender.Services
 
 
             //add last address in memory
-            if (Myexist1 == false && myStreet.Length > 0)
+            if (currentAddressListed == false && myStreet.Length > 0)
             {
                 MyAddresses.Add(new LocalAddressMvvm { Street = Street, HouseNumber = HouseNumber, HouseNumberExtra = HouseNumberExtra, HouseNumberEnd = HouseNumberEnd, HouseNumberExtraEnd = HouseNumberExtraEnd, Name = "" });
             }

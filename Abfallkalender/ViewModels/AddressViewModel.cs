@@ -557,8 +557,7 @@ namespace Abfallkalender.ViewModels
                     // removing them by GUID. This happens only when a GUID is stored.
                     if (App.DataService.GUID.Length > 0)
                     {
-                        string MyUniqueUserId = App.DataService.GUID;
-                        await WebServices.Instance.DeleteTokenByUniqueUserIdAsync(MyUniqueUserId, ConnectionTester.Instance.tokenSource);
+                        await WebServices.Instance.DeleteTokenByUniqueUserIdAsync(App.DataService.GUID, ConnectionTester.Instance.tokenSource);
                     }
                 }
                 App.DataService.SetNotificationsOrNUllInfosInApp(null);
@@ -709,8 +708,8 @@ namespace Abfallkalender.ViewModels
                 // The command parameter must be the delete SfButton, with the address as its
                 // binding context. Any other parameter throws, and the exception is caught
                 // silently by the outer catch.
-                SfButton item = (SfButton)obj;
-                LocalAddressMvvm SelectedLocalAddressMvvm = (LocalAddressMvvm)item.BindingContext;
+                SfButton deleteButton = (SfButton)obj;
+                LocalAddressMvvm SelectedLocalAddressMvvm = (LocalAddressMvvm)deleteButton.BindingContext;
                 if (SelectedLocalAddressMvvm != null)
                 {
                     try
@@ -736,10 +735,10 @@ namespace Abfallkalender.ViewModels
                             && App.DataService.HouseNumberEnd == SelectedLocalAddressMvvm.HouseNumberEnd 
                             && App.DataService.HouseNumberExtraEnd == SelectedLocalAddressMvvm.HouseNumberExtraEnd && myAddresses.Count != 0)
                         {
-                            LocalAddressMvvm New = MyAddresses.FirstOrDefault();
-                            if (New != null)
+                            LocalAddressMvvm newDefaultAddress = MyAddresses.FirstOrDefault();
+                            if (newDefaultAddress != null)
                             {
-                                App.DataService.WriteNewDefaultAddress(New, false, true);
+                                App.DataService.WriteNewDefaultAddress(newDefaultAddress, false, true);
                             }
                         }
                         //I need this boolean to delete all token locations if "No" Address is available

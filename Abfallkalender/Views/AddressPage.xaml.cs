@@ -19,16 +19,14 @@ namespace Abfallkalender.Views
 
             // Initialise allDatas.
             EditAddressListView.ItemsSource = App.DataService.MyLocations;
-            EditAddressListView.ItemTemplate = new DataTemplate(new g { root = this }.LoadDataTemplate);
+            EditAddressListView.ItemTemplate = new DataTemplate(new ItemTemplateLoader { root = this }.LoadDataTemplate);
 
             var viewModel = new AddressViewModel();
             BindingContext = viewModel;
 
             // Runs after InitializeComponent so the XAML-generated selecteAddressList field
             // exists; the view model loads the saved addresses into this list once.
-            var ll_Adress = viewModel.MyAddresses;
-
-            selecteAddressList.ItemsSource = ll_Adress;
+            selecteAddressList.ItemsSource = viewModel.MyAddresses;
         }
 
         protected override void OnAppearing()
@@ -46,7 +44,7 @@ namespace Abfallkalender.Views
             ((AddressViewModel)BindingContext).DeleteCommand.Execute(sender);
         }
 
-        private sealed partial class g
+        private sealed partial class ItemTemplateLoader
         {
             internal AddressPage root;
 
