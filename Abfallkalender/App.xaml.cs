@@ -39,7 +39,6 @@ namespace Abfallkalender
             // Blocks the constructor until the saved address and token are loaded, so DataService
             // holds them before AppShell builds its pages. The bool result is not used.
             waitTask.Wait();
-            var check = waitTask.Result;
             MainPage = new AppShell();
         }
 
@@ -53,11 +52,10 @@ namespace Abfallkalender
             // above stays true.
             if (DataService.MyToken != DataService.OldToken && DataService.OldToken.Length > 0)
             {
-                UpdateDeviceTokenModel token = new UpdateDeviceTokenModel();
-                token.NewDeviceToken = DataService.MyToken;
-                token.OldDeviceToken = DataService.OldToken;
-                bool b = await WebServices.Instance.UpdateDeviceTokenMultiAddressAsync(token, ConnectionTester.Instance.tokenSource);
-                if (b == true)
+                UpdateDeviceTokenModel tokenUpdate = new UpdateDeviceTokenModel();
+                tokenUpdate.NewDeviceToken = DataService.MyToken;
+                tokenUpdate.OldDeviceToken = DataService.OldToken;
+                if (await WebServices.Instance.UpdateDeviceTokenMultiAddressAsync(tokenUpdate, ConnectionTester.Instance.tokenSource))
                 {
                     DataService.OldToken = DataService.MyToken;
                     DataService.NewTokenWasGeneratedInSession = false;
@@ -179,11 +177,11 @@ namespace Abfallkalender
             // Both theme dictionaries are looked up first because only the opposite one is
             // removed. Removing a theme that was not found, or already absent, leaves the list
             // unchanged.
-            Syncfusion.XForms.Themes.DarkTheme currentTheme = mergedDictionaries.OfType<Syncfusion.XForms.Themes.DarkTheme>().FirstOrDefault();
+            Syncfusion.XForms.Themes.DarkTheme currentDarkTheme = mergedDictionaries.OfType<Syncfusion.XForms.Themes.DarkTheme>().FirstOrDefault();
             Syncfusion.XForms.Themes.LightTheme currentLightTheme = mergedDictionaries.OfType<Syncfusion.XForms.Themes.LightTheme>().FirstOrDefault();
             if (RequestedTheme == OSAppTheme.Light)
             {
-                mergedDictionaries.Remove(currentTheme);
+                mergedDictionaries.Remove(currentDarkTheme);
                 // A fresh theme is added on every call, so the same theme can be merged more than
                 // once.
                 mergedDictionaries.Add(new Syncfusion.XForms.Themes.LightTheme());

@@ -144,8 +144,7 @@ namespace Abfallkalender.Views
         }
         private void IsConnectedToNetwork()
         {
-            var current = Connectivity.NetworkAccess;
-            if (current == NetworkAccess.Internet)
+            if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
                 AddContent();
             }
@@ -190,10 +189,10 @@ namespace Abfallkalender.Views
                 if (location != null)
                 {
                     layer.GeoCoordinates = new Point(location.Latitude, location.Longitude);
-                    Xamarin.Essentials.Location location2 = new Xamarin.Essentials.Location(App.DataService.SettingsRepository.DefaultLatitude, App.DataService.SettingsRepository.DefaultLongitude);
+                    Xamarin.Essentials.Location defaultLocation = new Xamarin.Essentials.Location(App.DataService.SettingsRepository.DefaultLatitude, App.DataService.SettingsRepository.DefaultLongitude);
                     // A user more than 20 km from the default point is treated as outside the
                     // area, and the map shows the default instead of their position.
-                    if (Location.CalculateDistance(location, location2, DistanceUnits.Kilometers) > 20)
+                    if (Location.CalculateDistance(location, defaultLocation, DistanceUnits.Kilometers) > 20)
                     {
                         layer.GeoCoordinates = new Point(App.DataService.SettingsRepository.DefaultLatitude, App.DataService.SettingsRepository.DefaultLongitude);
                     }
@@ -231,20 +230,20 @@ namespace Abfallkalender.Views
                 ObjectTypes.Clear();
                 // If this throws, the empty catch leaves ObjectTypes empty or partly filled and no
                 // error is shown.
-                var ObjectTypesAdded = await WebServices.Instance.GetAllPointObjectTypesAsync(ConnectionTester.Instance.tokenSource);
-                foreach (var ObjectType in ObjectTypesAdded)
+                var fetchedTypes = await WebServices.Instance.GetAllPointObjectTypesAsync(ConnectionTester.Instance.tokenSource);
+                foreach (var type in fetchedTypes)
                 {
                     // A type without a display name is shown as "Type " followed by its ID, for
                     // example "Type 17".
-                    if (ObjectType.AppDisplayName == null)
+                    if (type.AppDisplayName == null)
                     {
-                        ObjectType.AppDisplayName = "Type " + ObjectType.ID.ToString();
+                        type.AppDisplayName = "Type " + type.ID.ToString();
                     }
                     // Icons are not downloaded here; the image source is the service URL, and the
                     // image control loads it.
-                    ObjectType.ImageName =  $"{ServerEndpoint}{UrlRoot}/Webservice/GetPointObjectTypeIcon?pointObjectTypeIcon={ObjectType.ID}";
+                    type.ImageName =  $"{ServerEndpoint}{UrlRoot}/Webservice/GetPointObjectTypeIcon?pointObjectTypeIcon={type.ID}";
 
-                    ObjectTypes.Add(ObjectType);
+                    ObjectTypes.Add(type);
                 }
             }
             catch (Exception e)
@@ -281,11 +280,11 @@ namespace Abfallkalender.Views
                 if (!PointObjectsLoaded)
                 {
                     PointObjectsLoaded = true;
-                    var PointObjectsAdd = await WebServices.Instance.GetAllPointObjectsAsync(ConnectionTester.Instance.tokenSource);
+                    var fetchedPoints = await WebServices.Instance.GetAllPointObjectsAsync(ConnectionTester.Instance.tokenSource);
 
-                    foreach (var PointObject in PointObjectsAdd)
+                    foreach (var point in fetchedPoints)
                     {
-                        PointObjects.Add(PointObject);
+                        PointObjects.Add(point);
 
                     }
                 }
@@ -294,29 +293,29 @@ namespace Abfallkalender.Views
 
                 // Skip and Take past the end simply return fewer items. A short batch is the stop
                 // signal checked below.
-                foreach (var PointObject in PointObjects.Skip(Skiping).Take(PageLong))
+                foreach (var point in PointObjects.Skip(Skiping).Take(PageLong))
                 {
 
                     CustomMarker marker = new CustomMarker();
-                    marker.ImageName = $"{ServerEndpoint}{UrlRoot}/Webservice/GetPointObjectTypeIcon?pointObjectTypeIcon={PointObject.BmsPointObjectTypeId}";
-                    if (PointObject.Remark == null)
+                    marker.ImageName = $"{ServerEndpoint}{UrlRoot}/Webservice/GetPointObjectTypeIcon?pointObjectTypeIcon={point.BmsPointObjectTypeId}";
+                    if (point.Remark == null)
                     {
                         // Remark is used as the tooltip text and its length is checked, so null
                         // becomes empty.
-                        PointObject.Remark = "";
+                        point.Remark = "";
                     }
-                    marker.Latitude = PointObject.Lat.ToString();
-                    marker.Longitude = PointObject.Lon.ToString();
-                    marker.Location = PointObject.Remark;
-                    marker.TypeId = PointObject.BmsPointObjectTypeId;
-                    marker.Label = PointObject.ID.ToString();
+                    marker.Latitude = point.Lat.ToString();
+                    marker.Longitude = point.Lon.ToString();
+                    marker.Location = point.Remark;
+                    marker.TypeId = point.BmsPointObjectTypeId;
+                    marker.Label = point.ID.ToString();
                     // The tooltip scroll height follows the text length: more than 80 characters
                     // gives 80, 42 to 80 gives 60, anything shorter gives 40.
-                    if (PointObject.Remark.Length > 80)
+                    if (point.Remark.Length > 80)
                     {
                         marker.HeightToolTip = 80;
                     }
-                    else if (PointObject.Remark.Length > 41)
+                    else if (point.Remark.Length > 41)
                     {
                         marker.HeightToolTip = 60;
                     }
@@ -393,20 +392,20 @@ namespace Abfallkalender.Views
                 marker.ImageName = "http://waste-server.example/Calendar/Webservice/GetPointObjectTypeIcon?pointObjectTypeIcon=17";
                 switch (i)
                 {
-                    case int case_1 when case_1 >= 75:
+                    case int n when n >= 75:
                         marker.TypeId = 11;
                         marker.IsVisible = true;
 
                         break;
-                    case int case_2 when case_2 < 75 && case_2 >= 50:
+                    case int n when n < 75 && n >= 50:
                         marker.TypeId = 12;
                         marker.IsVisible = false;
                         break;
-                    case int case_3 when case_3 < 50 && case_3 >= 5:
+                    case int n when n < 50 && n >= 5:
                         marker.TypeId = 13;
                         marker.IsVisible = false;
                         break;
-                    case int case_4 when (case_4) < 5:
+                    case int n when n < 5:
                         marker.TypeId = 16;
                         marker.IsVisible = true;
                         break;
@@ -455,31 +454,31 @@ namespace Abfallkalender.Views
         private void NoVisible()
         {
             int i = 0;
-            foreach (CustomMarker marker2 in layer.Markers)
+            foreach (CustomMarker marker in layer.Markers)
             {
                 i++;
 
                 switch (i)
                 {
-                    case int case_1 when case_1 >= 75:
-                        marker2.IsVisible = false;
+                    case int n when n >= 75:
+                        marker.IsVisible = false;
 
                         break;
-                    case int case_2 when case_2 < 75 && case_2 >= 50:
-                        marker2.IsVisible = true;
+                    case int n when n < 75 && n >= 50:
+                        marker.IsVisible = true;
 
                         break;
-                    case int case_3 when case_3 < 50 && case_3 >= 5:
+                    case int n when n < 50 && n >= 5:
 
-                        marker2.IsVisible = true;
+                        marker.IsVisible = true;
                         break;
-                    case int case_4 when (case_4) < 5:
-                        marker2.IsVisible = false;
+                    case int n when n < 5:
+                        marker.IsVisible = false;
 
                         break;
                     default:
 
-                        marker2.IsVisible = true;
+                        marker.IsVisible = true;
                         break;
                 }
             }
@@ -489,14 +488,14 @@ namespace Abfallkalender.Views
         {
             // The tooltip template's binding context is the marker itself, so the button can read
             // its coordinates.
-            var MyLocation = (CustomMarker)((Button)sender).BindingContext;
+            var marker = (CustomMarker)((Button)sender).BindingContext;
 
-            double test = Convert.ToDouble( MyLocation.Latitude);
-            double test2 = Convert.ToDouble(MyLocation.Longitude);
+            double latitude = Convert.ToDouble( marker.Latitude);
+            double longitude = Convert.ToDouble(marker.Longitude);
 
             // Opens the platform map app at the marker's position using the default navigation
             // mode.
-            await Map.OpenAsync(test, test2, new MapLaunchOptions
+            await Map.OpenAsync(latitude, longitude, new MapLaunchOptions
             {
                 Name = "Gesetzte Markierung",
                 NavigationMode = NavigationMode.Default
@@ -507,16 +506,16 @@ namespace Abfallkalender.Views
         {
             // Each switch is bound to an ObjectType. Every marker whose TypeId equals that type's
             // ID takes the switch's displayed state.
-            var test = (ObjectType)((Syncfusion.XForms.Buttons.SfSwitch)sender).BindingContext;
+            var type = (ObjectType)((Syncfusion.XForms.Buttons.SfSwitch)sender).BindingContext;
 
-            if (test != null)
+            if (type != null)
             {
-                foreach (CustomMarker marker2 in layer.Markers)
+                foreach (CustomMarker marker in layer.Markers)
                 {
          
-                    if (marker2.TypeId == test.ID)
+                    if (marker.TypeId == type.ID)
                     {
-                        marker2.IsVisible = test.IsCurrentDisplayed;
+                        marker.IsVisible = type.IsCurrentDisplayed;
                     }
 
 

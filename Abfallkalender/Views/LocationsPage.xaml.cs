@@ -123,8 +123,7 @@ namespace Abfallkalender.Views
         /// </summary>
         private void IsConnectedToNetwork()
         {
-            NetworkAccess internet = Connectivity.NetworkAccess;
-            if (internet == NetworkAccess.Internet)
+            if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
                 AddContent();
             }
@@ -172,7 +171,7 @@ namespace Abfallkalender.Views
             {
                 // On Android the drawer is sized to its rows: 2 plus 46 per type, so 5 types give
                 // 232.
-                navigationDrawer.DrawerHeight = (float)(2 + ObjectTypes.Count * 46);
+                navigationDrawer.DrawerHeight = 2 + ObjectTypes.Count * 46;
             }
         }
 
@@ -468,9 +467,9 @@ namespace Abfallkalender.Views
         /// </summary>
         private async void ButtonNavigation_Clicked(object sender, EventArgs e)
         {
-            CustomMarker eachpoint = (sender as Button).BindingContext as CustomMarker;
-            var latitude_conver = Convert.ToDouble(eachpoint.Latitude);
-            var longitude_conver = Convert.ToDouble(eachpoint.Longitude);
+            CustomMarker marker = (sender as Button).BindingContext as CustomMarker;
+            var latitude_conver = Convert.ToDouble(marker.Latitude);
+            var longitude_conver = Convert.ToDouble(marker.Longitude);
             await Map.OpenAsync(latitude_conver, longitude_conver, new MapLaunchOptions
             {
                 Name = "Gesetzte Markierung",
