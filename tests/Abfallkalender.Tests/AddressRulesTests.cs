@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Abfallkalender.Tests
 {
-    /// <summary>The rules the address jobs rest on: the address list with "- ALLE -", and matching saved addresses.</summary>
+    /// <summary>The rules the address pages rest on: the address list with "- ALLE -", and matching saved addresses.</summary>
     [Collection("app")]
     public class AddressRulesTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Abfallkalender.Tests
 {
-    /// <summary>Jobs 1, 2, 3 and 13: start, the Start page, the address page and the push token, as a user runs them.</summary>
+    /// <summary>Start, the Start page, the address page and the push token, as a user runs them.</summary>
     [Collection("app")]
     public class AddressTests
     {
